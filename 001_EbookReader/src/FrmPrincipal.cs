@@ -37,7 +37,7 @@ namespace EbookReader {
         private void Form1_Load(object sender, EventArgs e) {
             //comprobamos que exista una base de datos con marcadores y recientes.
             string dbModeloPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "databaseEmpty.s3db");
-            string dbPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ebookReader.s3db");
+            string dbPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EbookReader.s3db");
             // The template database is copied only when none exists, so a user's database is never
             // overwritten.
             if (!File.Exists(dbPath) && File.Exists(dbModeloPath)) {

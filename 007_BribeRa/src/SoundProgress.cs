@@ -16,7 +16,7 @@ namespace BribeRa
 
 
         /// <summary>
-        /// Busca los recursos de sonido (En la carpeta "sonidos")
+        /// Busca los recursos de sonido (En la carpeta "Sonidos")
         /// </summary>
         private static void InicializarSonido()
         {
@@ -28,8 +28,8 @@ namespace BribeRa
             {
                 try
                 {
-                    _spProgreso = new Calderel.SoundHandler.SoundPlayer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sonidos", "OperacionBackgroundProgreso.wav"));
-                    _spFinal = new Calderel.SoundHandler.SoundPlayer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "sonidos", "OperacionBackgroundFinalizada.wav"));
+                    _spProgreso = new Calderel.SoundHandler.SoundPlayer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sonidos", "OperacionBackgroundProgreso.wav"));
+                    _spFinal = new Calderel.SoundHandler.SoundPlayer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sonidos", "OperacionBackgroundFinalizada.wav"));
                 }
                 catch (Exception)
                 {
