@@ -79,7 +79,7 @@ namespace Calderel.Crypto
             {
 
                 var passBSTR = Marshal.SecureStringToBSTR(sharedSecret);
-                var password = Marshal.PtrToStringAuto(passBSTR);
+                var password = Marshal.PtrToStringBSTR(passBSTR);
                 Marshal.ZeroFreeBSTR(passBSTR);
                 /*KeySize es la longitud del vector generado por el algoritmo de derivación de claves de Password.
                 Lo dividimos entre 8 para obtener el equivalente en Bytes para ese vector, que es la longitud de Key.
@@ -151,7 +151,7 @@ namespace Calderel.Crypto
             {
 
                 var passBSTR = Marshal.SecureStringToBSTR(sharedSecret);
-                var password = Marshal.PtrToStringAuto(passBSTR);
+                var password = Marshal.PtrToStringBSTR(passBSTR);
                 Marshal.ZeroFreeBSTR(passBSTR);                 
                 
                 var keyGenerator = new Rfc2898DeriveBytes(password, _salt);
