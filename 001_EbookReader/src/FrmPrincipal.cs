@@ -803,7 +803,7 @@ namespace EbookReader {
                 this.CierraLibro(true, false);
                 MessageBox.Show("Error al cargar el libro: " + ex.Message, "¡Error!",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Funciones.RealizarEnvioException(ex, ConfigEbookReader.NombreCompleto, ConfigEbookReader.Email, null, true);
+                Funciones.RealizarEnvioException(ex, null, ConfigEbookReader.NombreCompleto, ConfigEbookReader.Email, true);
             }
 
         }
@@ -1002,7 +1002,7 @@ namespace EbookReader {
             } catch (Exception ex) {
                 MessageBox.Show("Se produjo un error al agregar el marcador: " + ex.Message + ".", "¡Error!",
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
-                Funciones.RealizarEnvioException(ex, ConfigEbookReader.NombreCompleto, ConfigEbookReader.Email, null, true);
+                Funciones.RealizarEnvioException(ex, null, ConfigEbookReader.NombreCompleto, ConfigEbookReader.Email, true);
             }
 
         }
