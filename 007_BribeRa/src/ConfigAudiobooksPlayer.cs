@@ -214,15 +214,15 @@ namespace BribeRa {
                 }
 
                 map.ExeConfigFilename = GetConfigPath();
-                // Opening a mapped file that does not exist gives a configuration with HasFile
-                // false. That is what marks the first start below.
+                // A mapped file that does not exist yet marks the first start below (Mono's
+                // HasFile is true even then, so the file itself is checked).
                 configuracion = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
             } catch (Exception) {
                 // No se pudo inicializar la configuración y eso es muy grave...
             }
 
             // True only when the configuration could be opened and it has no file behind it.
-            InicioPorPrimeraVez = (configuracion != null) && !configuracion.HasFile;
+            InicioPorPrimeraVez = (configuracion != null) && !File.Exists(configuracion.FilePath);
             // A missing or empty "recordarDonacion" means true. A value that is present but not a
             // valid bool leaves the current value unchanged.
             if (configuracion.AppSettings.Settings["recordarDonacion"] == null || string.IsNullOrEmpty(configuracion.AppSettings.Settings["recordarDonacion"].Value)) {

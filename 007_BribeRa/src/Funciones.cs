@@ -170,7 +170,7 @@ namespace BribeRa
 
       if (tam >= 1099511627776)
       {
-        sufijo = " TB";
+        sufijo = "TB";
         factor = 1099511627776;
       }
       else if (tam >= 1073741824)
