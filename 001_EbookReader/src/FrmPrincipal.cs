@@ -9,7 +9,7 @@ using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Microsoft.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using EbookReader.Clases;
 using Calderel.Desktop.WcfLibrary.EbookReader;
 using mshtml;

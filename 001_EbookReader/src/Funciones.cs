@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using EbookReader.Exceptions;
 using EbookReader.QuamelioReporting;
 using System.Windows.Forms;

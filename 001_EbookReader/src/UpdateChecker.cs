@@ -2,7 +2,7 @@ using System;
 using System.Web;
 using System.Net;
 using System.IO;
-using Microsoft.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,6 @@
-namespace EbookReader.Clases
+namespace Calderel.BookFormats.Interfaces
 {
-    public interface ILibro
+    public interface IBook
     {
         /// <summary>
         /// Returns the identifier under which this book's bookmarks are kept.
