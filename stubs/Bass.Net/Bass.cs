@@ -39,7 +39,6 @@ namespace Un4seen.Bass
         /// </summary>
         internal sealed class Canal
         {
-            public int Handle;
             public Canal Origen;
             public long Longitud;
             public int BytesPorSegundo;
@@ -47,7 +46,7 @@ namespace Un4seen.Bass
             public BASS_FILEPROCS Procs;
             public IntPtr User;
             public readonly Dictionary<BASSAttribute, float> Atributos = new Dictionary<BASSAttribute, float> { { BASSAttribute.BASS_ATTRIB_VOL, 1f } };
-            public readonly Dictionary<int, KeyValuePair<SYNCPROC, IntPtr>> SyncsFin = new Dictionary<int, KeyValuePair<SYNCPROC, IntPtr>>();
+            public readonly List<Action> SyncsFin = new List<Action>();
             public BASSActive Estado = BASSActive.BASS_ACTIVE_STOPPED;
             public double Inicio;
             public readonly Stopwatch Reloj = new Stopwatch();
@@ -73,10 +72,9 @@ namespace Un4seen.Bass
 
         static int Registrar(Canal c)
         {
-            c.Handle = ++ultimoHandle;
-            canales.Add(c.Handle, c);
+            canales.Add(++ultimoHandle, c);
             error = BASSError.BASS_OK;
-            return c.Handle;
+            return ultimoHandle;
         }
 
         /// <summary>Tempo (en % sobre el normal) y sentido de todos los eslabones de la cadena del canal.</summary>
@@ -117,16 +115,16 @@ namespace Un4seen.Bass
         static void Vigilar(object estado)
         {
             Canal c = (Canal)estado;
-            List<KeyValuePair<int, KeyValuePair<SYNCPROC, IntPtr>>> syncs;
+            Action[] syncs;
             lock (cerrojo)
             {
                 if (c.Estado != BASSActive.BASS_ACTIVE_PLAYING) return;
                 double pos = Posicion(c), v = Velocidad(c);
                 if ((v > 0 && pos < c.Duracion) || (v < 0 && pos > 0)) return;
                 Detener(c, BASSActive.BASS_ACTIVE_STOPPED);
-                syncs = new List<KeyValuePair<int, KeyValuePair<SYNCPROC, IntPtr>>>(c.SyncsFin);
+                syncs = c.SyncsFin.ToArray();
             }
-            foreach (var s in syncs) s.Value.Key(s.Key, c.Handle, 0, s.Value.Value);
+            foreach (Action sync in syncs) sync();
         }
 
         /// <summary>Mide el sonido: WAV por su cabecera, si no MP3 por sus tramas.</summary>
@@ -266,8 +264,9 @@ namespace Un4seen.Bass
                 Canal c = Buscar(handle);
                 if (c == null) return 0;
                 if ((type & ~BASSSync.BASS_SYNC_MIXTIME) != BASSSync.BASS_SYNC_END) return SinHandle(BASSError.BASS_ERROR_ILLTYPE);
-                c.SyncsFin.Add(++ultimoHandle, new KeyValuePair<SYNCPROC, IntPtr>(proc, user));
-                return ultimoHandle;
+                int sync = ++ultimoHandle;
+                c.SyncsFin.Add(() => proc(sync, handle, 0, user));
+                return sync;
             }
         }
 
