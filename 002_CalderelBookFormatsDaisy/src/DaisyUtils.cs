@@ -742,13 +742,16 @@ namespace Calderel.BookFormats.Daisy
             });
 
             XmlDocument xDoc = new XmlDocument();
+            // Lee la dtd local que nombra el DOCTYPE.
+            xDoc.XmlResolver = new XmlUrlResolver();
             try
             {
                 xDoc.LoadXml(contenidoFichero);
             }
             catch (Exception)
             {
-                contenidoFichero = contenidoFichero.Substring(contenidoFichero.IndexOf(@".dtd"">") + 6);
+                int finDoctype = contenidoFichero.IndexOf(@".dtd"">");
+                contenidoFichero = contenidoFichero.Substring(finDoctype < 0 ? 0 : finDoctype + 6);
                 contenidoFichero = @"<!DOCTYPE html PUBLIC "" -//W3C//DTD XHTML 1.0 Transitional//EN"" ""file://" + Path.Combine(Application.StartupPath, @"dtd\xhtml1\xhtml1-transitional.dtd").Replace(@"\", @"/") + @""">" + Environment.NewLine + contenidoFichero;
                 try
                 {
@@ -812,6 +815,7 @@ namespace Calderel.BookFormats.Daisy
                     cp.Num = pCapituloActual;
                     cp.Nivel = nNivel;
                     ObtenerClipsCapitulo(cp, zf);
+                    cp.FicheroMp3 = cp.Clips.Select(clp => clp.Fichero).FirstOrDefault();
                     cp.Duracion = ObtenerDuracionCapitulo(cp, zf);
                     dc.TodosCapitulos.Add(cp);
 

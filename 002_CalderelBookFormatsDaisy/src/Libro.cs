@@ -197,7 +197,7 @@ namespace Calderel.BookFormats.Daisy
                 sb.Append(("Idioma: " + Idioma + Environment.NewLine));
 
             if (Duracion != null)
-                sb.Append(("Duración: " + ((double)Duracion).ToString("HH:mm:ss") + Environment.NewLine));
+                sb.Append(("Duración: " + ((int)((double)Duracion / 3600)).ToString("00") + TimeSpan.FromSeconds((double)Duracion).ToString(@"\:mm\:ss") + Environment.NewLine));
 
             if (!string.IsNullOrEmpty(Narrador))
                 sb.Append(("Narrador: " + Narrador + Environment.NewLine));
