@@ -1,10 +1,13 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 using System.Windows.Forms;
 using EbookReader;
 using EbookReader.Exceptions;
@@ -31,13 +34,16 @@ namespace Calderel.Tests
         {
             for (int i = 0; i < 300 && !hasta(); i++)
             {
-                Form f = null;
-                try { f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => titulos.Contains(x.Text)); } catch (InvalidOperationException) { }
-                if (f != null)
+                try
                 {
-                    f.Invoke((Action)(() => f.DialogResult = respuesta));
-                    return f.Text;
+                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => titulos.Contains(x.Text));
+                    if (f != null)
+                    {
+                        f.Invoke((Action)(() => f.DialogResult = respuesta));
+                        return f.Text;
+                    }
                 }
+                catch (InvalidOperationException) { } // La lista cambió al recorrerla o el aviso aún no tiene ventana.
                 Thread.Sleep(100);
             }
             return null;
@@ -53,42 +59,21 @@ namespace Calderel.Tests
         }
 
         /// <summary>
-        /// El envío va en un dominio propio con la configuración del lector: en el de las pruebas, cuando otra prueba carga
-        /// System.Web, Mono cambia el sistema de configuración por el de ASP.NET y el cliente ya no encuentra su endpoint.
+        /// En Mono, lo primero que usa System.Web en un dominio que no es el principal, como el de las pruebas, cambia el
+        /// sistema de configuración por el de ASP.NET, que no lee el .config de las pruebas (el del lector) y deja al cliente
+        /// sin endpoint. Se hace ese cambio ya, para que ninguna otra prueba lo haga a mitad de esta, y se deshace.
         /// </summary>
+        static void RestaurarConfiguracion()
+        {
+            HttpUtility.UrlEncode("");
+            typeof(ConfigurationManager).GetMethod("ChangeConfigurationSystem", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null,
+                new[] { Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true) });
+        }
+
         [Fact]
         public void ElInformeDeErrorLlegaAlServidorConSusCampos()
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            AppDomain dominio = AppDomain.CreateDomain("Lector", null, new AppDomainSetup { ApplicationBase = dir, ConfigurationFile = Path.Combine(dir, "EbookReader.exe.config") });
-            string recibido;
-            try
-            {
-                dominio.DoCallBack(EnviarInforme);
-                Assert.Equal("Pregunta Enviado.", dominio.GetData("avisos"));
-                recibido = (string)dominio.GetData("recibido");
-            }
-            finally
-            {
-                AppDomain.Unload(dominio);
-            }
-            Assert.Contains("<Nombre>Ana Pérez</Nombre>", recibido);
-            Assert.Contains("<Email>ana@example.com</Email>", recibido);
-            Assert.Contains("<Programa>EbookReader - Calderel</Programa>", recibido);
-            Assert.Contains("<Tipo>Error</Tipo>", recibido);
-            Assert.Contains("<Version>" + Application.ProductVersion + "</Version>", recibido);
-            Assert.Contains("<Descripcion>Al abrir el libro.", recibido);
-            Assert.Contains("Fallo de prueba", recibido);
-            Assert.Contains("InnerException: EbookReader.Exceptions.EbookLoadException: Capítulo roto", recibido);
-            Assert.Contains("<ContenidoExtra>&lt;p&gt;capítulo&lt;/p&gt;</ContenidoExtra>", recibido);
-        }
-
-        /// <summary>
-        /// Envía un error por la función del lector a un servidor de informes en la dirección que configura el lector,
-        /// contestando a sus avisos; deja los avisos y lo que recibe el servidor en los datos del dominio.
-        /// </summary>
-        static void EnviarInforme()
-        {
+            RestaurarConfiguracion();
             string archivo = Path.GetTempFileName();
             Uri direccion;
             using (OperacionesClient op = new OperacionesClient())
@@ -100,8 +85,17 @@ namespace Calderel.Tests
                 try { throw new InvalidOperationException("Fallo de prueba", new EbookLoadException("Capítulo roto", "<p>capítulo</p>")); } catch (Exception e) { ex = e; }
                 Task<string> avisos = Task.Run(() => Contestar(DialogResult.Yes, () => false, "Pregunta") + " " + Contestar(DialogResult.OK, () => false, "Enviado.", "¡Error!"));
                 Funciones.RealizarEnvioException(ex, "Al abrir el libro.", "Ana Pérez", "ana@example.com", false);
-                AppDomain.CurrentDomain.SetData("avisos", avisos.Result);
-                AppDomain.CurrentDomain.SetData("recibido", File.ReadAllText(archivo));
+                Assert.Equal("Pregunta Enviado.", avisos.Result);
+                string recibido = File.ReadAllText(archivo);
+                Assert.Contains("<Nombre>Ana Pérez</Nombre>", recibido);
+                Assert.Contains("<Email>ana@example.com</Email>", recibido);
+                Assert.Contains("<Programa>EbookReader - Calderel</Programa>", recibido);
+                Assert.Contains("<Tipo>Error</Tipo>", recibido);
+                Assert.Contains("<Version>" + Application.ProductVersion + "</Version>", recibido);
+                Assert.Contains("<Descripcion>Al abrir el libro.", recibido);
+                Assert.Contains("Fallo de prueba", recibido);
+                Assert.Contains("InnerException: EbookReader.Exceptions.EbookLoadException: Capítulo roto", recibido);
+                Assert.Contains("<ContenidoExtra>&lt;p&gt;capítulo&lt;/p&gt;</ContenidoExtra>", recibido);
             }
             finally
             {
