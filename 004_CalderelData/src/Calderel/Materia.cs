@@ -8,6 +8,7 @@ namespace Calderel.Data.Calderel
         public Materia()
         {
             this.MateriasHijas = new HashSet<Materia>();
+            this.Libros = new HashSet<Libro>();
         }
 
         public long IdMateria { get; set; }
@@ -16,7 +17,7 @@ namespace Calderel.Data.Calderel
         public Nullable<long> IdMateriaPadre { get; set; }
         public virtual ICollection<Materia> MateriasHijas { get; set; }
         public virtual Materia MateriaPadre { get; set; }
-        public virtual Libro Libros { get; set; }
+        public virtual ICollection<Libro> Libros { get; set; }
         /// <summary>
         /// Joins the names from this subject up towards the root with "|", skipping level 1, e.g.
         /// child "Novela" under "Ficción" at level 2 gives "Novela|Ficción".
