@@ -21,12 +21,20 @@ namespace Calderel.Tests
         {
             Directory.CreateDirectory(Path.GetDirectoryName(ruta));
             if (File.Exists(ruta)) File.Move(ruta, apartada);
-            using (var cn = new SQLiteConnection("data source=" + ruta))
-            using (var cmd = cn.CreateCommand())
+            try
             {
-                cn.Open();
-                cmd.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "biblioteca.sql"));
-                cmd.ExecuteNonQuery();
+                using (var cn = new SQLiteConnection("data source=" + ruta))
+                using (var cmd = cn.CreateCommand())
+                {
+                    cn.Open();
+                    cmd.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "biblioteca.sql"));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            catch
+            {
+                Dispose();
+                throw;
             }
         }
 

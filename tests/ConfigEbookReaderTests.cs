@@ -19,7 +19,8 @@ namespace Calderel.Tests
         public static void Nueva()
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory;
-            File.Copy(Path.Combine(dir, "databaseEmpty.s3db"), Path.Combine(dir, "EbookReader.s3db"), true);
+            File.Delete(Path.Combine(dir, "EbookReader.s3db"));
+            File.Copy(Path.Combine(dir, "databaseEmpty.s3db"), Path.Combine(dir, "EbookReader.s3db"));
         }
     }
 

@@ -49,6 +49,9 @@ namespace Calderel.Tests
             var host = new ServiceHost(typeof(Lector.Operaciones), new Uri("http://127.0.0.1:" + puerto + "/EbookReader"));
             host.AddServiceEndpoint(typeof(Lector.IOperaciones), new BasicHttpBinding(), "WcfEbookReader");
             host.Open();
+            // Mono's channel listener leaves a transaction scope of its own as this thread's ambient
+            // transaction and completes it on Close; from then on no database opens on this thread.
+            System.Transactions.Transaction.Current = null;
             try
             {
                 var factory = new ChannelFactory<Lector.IOperaciones>(new BasicHttpBinding(), new EndpointAddress("http://127.0.0.1:" + puerto + "/EbookReader/WcfEbookReader"));
