@@ -60,8 +60,8 @@ namespace Calderel.Tests
 
         /// <summary>
         /// En Mono, lo primero que usa System.Web en un dominio que no es el principal, como el de las pruebas, cambia el
-        /// sistema de configuración por el de ASP.NET, que no lee el .config de las pruebas (el del lector) y deja al cliente
-        /// sin endpoint. Se hace ese cambio ya, para que ninguna otra prueba lo haga a mitad de esta, y se deshace.
+        /// sistema de configuración por el de ASP.NET, que no lee Calderel.Tests.dll.config y deja al cliente sin endpoint.
+        /// Se hace ese cambio ya, para que ninguna otra prueba lo haga a mitad de esta, y se deshace.
         /// </summary>
         static void RestaurarConfiguracion()
         {
