@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -11,44 +12,19 @@ using System.Web;
 using System.Windows.Forms;
 using EbookReader;
 using EbookReader.Exceptions;
-using EbookReader.QuamelioReporting;
 using Xunit;
 
 namespace Calderel.Tests
 {
+    /// <summary>
+    /// Sin otras pruebas a la vez: ninguna cambia la configuración ni abre ventanas mientras se contestan los avisos.
+    /// </summary>
+    [CollectionDefinition("Servidores", DisableParallelization = true)]
+    public class ColeccionServidores { }
+
+    [Collection("Servidores")]
     public class ServidoresTests
     {
-        static int PuertoLibre()
-        {
-            TcpListener t = new TcpListener(IPAddress.Loopback, 0);
-            t.Start();
-            int puerto = ((IPEndPoint)t.LocalEndpoint).Port;
-            t.Stop();
-            return puerto;
-        }
-
-        /// <summary>
-        /// Espera un MessageBox con uno de esos títulos, lo contesta y devuelve su título (null si no aparece).
-        /// </summary>
-        static string Contestar(DialogResult respuesta, Func<bool> hasta, params string[] titulos)
-        {
-            for (int i = 0; i < 300 && !hasta(); i++)
-            {
-                try
-                {
-                    Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => titulos.Contains(x.Text));
-                    if (f != null)
-                    {
-                        f.Invoke((Action)(() => f.DialogResult = respuesta));
-                        return f.Text;
-                    }
-                }
-                catch (InvalidOperationException) { } // La lista cambió al recorrerla o el aviso aún no tiene ventana.
-                Thread.Sleep(100);
-            }
-            return null;
-        }
-
         /// <summary>
         /// Marca el fin de un método async void arrancado con este contexto.
         /// </summary>
@@ -59,9 +35,55 @@ namespace Calderel.Tests
         }
 
         /// <summary>
+        /// Hace la llamada (un async void del lector) como desde la ventana: este hilo atiende sus mensajes hasta que termina,
+        /// pues tras un MessageBox las continuaciones vuelven a él. Mientras, contesta cada MessageBox con uno de esos títulos.
+        /// Devuelve los títulos contestados, en orden.
+        /// </summary>
+        static string Ejecutar(Action llamada, DialogResult respuesta, params string[] titulos)
+        {
+            Contexto contexto = new Contexto();
+            Task<string> avisos = Task.Run(() =>
+            {
+                List<Form> contestados = new List<Form>();
+                for (int i = 0; i < 900 && !contexto.Terminado; i++)
+                {
+                    try
+                    {
+                        Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => titulos.Contains(x.Text) && !contestados.Contains(x));
+                        if (f != null)
+                        {
+                            f.Invoke((Action)(() => f.DialogResult = respuesta));
+                            contestados.Add(f);
+                        }
+                    }
+                    catch (InvalidOperationException) { } // La lista cambió al recorrerla o el aviso aún no tiene ventana.
+                    Thread.Sleep(100);
+                }
+                return string.Join(" | ", contestados.Select(f => f.Text));
+            });
+            SynchronizationContext anterior = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(contexto);
+            try
+            {
+                llamada();
+                while (!avisos.IsCompleted)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(20);
+                }
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(anterior);
+            }
+            Assert.True(contexto.Terminado);
+            return avisos.Result;
+        }
+
+        /// <summary>
         /// En Mono, lo primero que usa System.Web en un dominio que no es el principal, como el de las pruebas, cambia el
         /// sistema de configuración por el de ASP.NET, que no lee Calderel.Tests.dll.config y deja al cliente sin endpoint.
-        /// Se hace ese cambio ya, para que ninguna otra prueba lo haga a mitad de esta, y se deshace.
+        /// Se hace ese cambio, si no se ha hecho ya, y se deshace.
         /// </summary>
         static void RestaurarConfiguracion()
         {
@@ -75,17 +97,18 @@ namespace Calderel.Tests
         {
             RestaurarConfiguracion();
             string archivo = Path.GetTempFileName();
-            Uri direccion;
-            using (OperacionesClient op = new OperacionesClient())
-                direccion = op.Endpoint.Address.Uri;
-            var host = ServidorReportes.Program.Iniciar(direccion.Port, archivo);
+            int puerto;
+            using (var op = new EbookReader.QuamelioReporting.OperacionesClient())
+                puerto = op.Endpoint.Address.Uri.Port;
+            var host = ServidorReportes.Program.Iniciar(puerto, archivo);
+            // Mono deja en este hilo una transacción propia de WCF que cierra con el servidor: sin ella no se abriría luego aquí ninguna base de datos.
+            System.Transactions.Transaction.Current = null;
             try
             {
                 Exception ex;
                 try { throw new InvalidOperationException("Fallo de prueba", new EbookLoadException("Capítulo roto", "<p>capítulo</p>")); } catch (Exception e) { ex = e; }
-                Task<string> avisos = Task.Run(() => Contestar(DialogResult.Yes, () => false, "Pregunta") + " " + Contestar(DialogResult.OK, () => false, "Enviado.", "¡Error!"));
-                Funciones.RealizarEnvioException(ex, "Al abrir el libro.", "Ana Pérez", "ana@example.com", false);
-                Assert.Equal("Pregunta Enviado.", avisos.Result);
+                Assert.Equal("Pregunta | Enviado.", Ejecutar(() => Funciones.RealizarEnvioException(ex, "Al abrir el libro.", "Ana Pérez", "ana@example.com", true),
+                    DialogResult.Yes, "Pregunta", "Enviado.", "¡Error!"));
                 string recibido = File.ReadAllText(archivo);
                 Assert.Contains("<Nombre>Ana Pérez</Nombre>", recibido);
                 Assert.Contains("<Email>ana@example.com</Email>", recibido);
@@ -111,7 +134,7 @@ namespace Calderel.Tests
             try
             {
                 Assert.Equal("¡Nueva actualización disponible!", Comprobar("999.0"));
-                Assert.Null(Comprobar(Application.ProductVersion));
+                Assert.Equal("", Comprobar(Application.ProductVersion));
             }
             finally
             {
@@ -120,27 +143,23 @@ namespace Calderel.Tests
         }
 
         /// <summary>
-        /// Lanza la comprobación contra un servidor con esa última versión y devuelve el título del aviso que muestra (null si ninguno).
+        /// Comprueba contra un servidor, alcanzado como proxy, con esa última versión; devuelve el título del aviso mostrado
+        /// (contestado que no), o "" si ninguno.
         /// </summary>
         static string Comprobar(string ultimaVersion)
         {
-            int puerto = PuertoLibre();
+            TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
             HttpListener servidor = ServidorActualizaciones.Program.Iniciar(puerto, ultimaVersion);
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + puerto);
-            SynchronizationContext anterior = SynchronizationContext.Current;
-            Contexto contexto = new Contexto();
             try
             {
-                SynchronizationContext.SetSynchronizationContext(contexto);
-                UpdateChecker.CheckUpdate();
-                string titulo = Contestar(DialogResult.No, () => contexto.Terminado, "¡Nueva actualización disponible!", "Error comprobando actualización");
-                for (int i = 0; i < 100 && !contexto.Terminado; i++) Thread.Sleep(100);
-                Assert.True(contexto.Terminado);
-                return titulo;
+                return Ejecutar(UpdateChecker.CheckUpdate, DialogResult.No, "¡Nueva actualización disponible!", "Error comprobando actualización");
             }
             finally
             {
-                SynchronizationContext.SetSynchronizationContext(anterior);
                 servidor.Stop();
             }
         }

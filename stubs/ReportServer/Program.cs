@@ -10,9 +10,10 @@ using EbookReader.QuamelioReporting;
 namespace ServidorReportes
 {
     /// <summary>
-    /// Una sola instancia que atiende las llamadas de una en una, así los informes no se mezclan en el archivo.
+    /// Una sola instancia que atiende las llamadas de una en una, así los informes no se mezclan en el archivo; no en el
+    /// contexto de sincronización de quien lo abre, que puede estar esperando la respuesta.
     /// </summary>
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, UseSynchronizationContext = false)]
     public class Servicio : Operaciones
     {
         private readonly string _archivo;
