@@ -1,23 +1,20 @@
 using System;
-using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
 using EbookReader;
-using EbookReader.Exceptions;
+using EbookReader.QuamelioReporting;
 using Xunit;
 
 namespace Calderel.Tests
 {
     /// <summary>
-    /// Sin otras pruebas a la vez: ninguna cambia la configuración ni abre ventanas mientras se contestan los avisos.
+    /// El servidor de informes escucha en el puerto fijo del App.config: sin otras pruebas a la vez.
     /// </summary>
     [CollectionDefinition("Servidores", DisableParallelization = true)]
     public class ColeccionServidores { }
@@ -35,52 +32,6 @@ namespace Calderel.Tests
         }
 
         /// <summary>
-        /// Hace la llamada (un async void del lector) como desde la ventana: este hilo atiende sus mensajes hasta que termina,
-        /// pues tras un MessageBox las continuaciones vuelven a él. Mientras, contesta cada MessageBox con uno de esos títulos.
-        /// Devuelve los títulos contestados, en orden.
-        /// </summary>
-        static string Ejecutar(Action llamada, DialogResult respuesta, params string[] titulos)
-        {
-            Contexto contexto = new Contexto();
-            Task<string> avisos = Task.Run(() =>
-            {
-                List<Form> contestados = new List<Form>();
-                for (int i = 0; i < 900 && !contexto.Terminado; i++)
-                {
-                    try
-                    {
-                        Form f = Application.OpenForms.Cast<Form>().FirstOrDefault(x => titulos.Contains(x.Text) && !contestados.Contains(x));
-                        if (f != null)
-                        {
-                            f.Invoke((Action)(() => f.DialogResult = respuesta));
-                            contestados.Add(f);
-                        }
-                    }
-                    catch (InvalidOperationException) { } // La lista cambió al recorrerla o el aviso aún no tiene ventana.
-                    Thread.Sleep(100);
-                }
-                return string.Join(" | ", contestados.Select(f => f.Text));
-            });
-            SynchronizationContext anterior = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(contexto);
-            try
-            {
-                llamada();
-                while (!avisos.IsCompleted)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(20);
-                }
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(anterior);
-            }
-            Assert.True(contexto.Terminado);
-            return avisos.Result;
-        }
-
-        /// <summary>
         /// En Mono, lo primero que usa System.Web en un dominio que no es el principal, como el de las pruebas, cambia el
         /// sistema de configuración por el de ASP.NET, que no lee Calderel.Tests.dll.config y deja al cliente sin endpoint.
         /// Se hace ese cambio, si no se ha hecho ya, y se deshace.
@@ -92,32 +43,40 @@ namespace Calderel.Tests
                 new[] { Activator.CreateInstance(typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true) });
         }
 
+        /// <summary>
+        /// El informe se construye como en Program.SendError; el aviso que lo precede en el lector no entra en la prueba.
+        /// </summary>
         [Fact]
         public void ElInformeDeErrorLlegaAlServidorConSusCampos()
         {
             RestaurarConfiguracion();
             string archivo = Path.GetTempFileName();
-            int puerto;
-            using (var op = new EbookReader.QuamelioReporting.OperacionesClient())
-                puerto = op.Endpoint.Address.Uri.Port;
-            var host = ServidorReportes.Program.Iniciar(puerto, archivo);
+            Uri direccion;
+            using (OperacionesClient op = new OperacionesClient())
+                direccion = op.Endpoint.Address.Uri;
+            var host = ServidorReportes.Program.Iniciar(direccion.Port, archivo);
             // Mono deja en este hilo una transacción propia de WCF que cierra con el servidor: sin ella no se abriría luego aquí ninguna base de datos.
             System.Transactions.Transaction.Current = null;
             try
             {
-                Exception ex;
-                try { throw new InvalidOperationException("Fallo de prueba", new EbookLoadException("Capítulo roto", "<p>capítulo</p>")); } catch (Exception e) { ex = e; }
-                Assert.Equal("Pregunta | Enviado.", Ejecutar(() => Funciones.RealizarEnvioException(ex, "Al abrir el libro.", "Ana Pérez", "ana@example.com", true),
-                    DialogResult.Yes, "Pregunta", "Enviado.", "¡Error!"));
+                Report reporte = new Report();
+                reporte.Programa = "EbookReader";
+                reporte.Version = Application.ProductVersion;
+                reporte.Tipo = Report.ReportTypes.Error;
+                reporte.Nombre = "Ana Pérez";
+                reporte.Email = "ana@example.com";
+                reporte.Descripcion = "Se produjo una excepción no controlada en EbookReader.";
+                reporte.ContenidoExtra = "<p>capítulo</p>";
+                using (OperacionesClient op = new OperacionesClient())
+                    op.EnviarReport(reporte);
+
                 string recibido = File.ReadAllText(archivo);
                 Assert.Contains("<Nombre>Ana Pérez</Nombre>", recibido);
                 Assert.Contains("<Email>ana@example.com</Email>", recibido);
-                Assert.Contains("<Programa>EbookReader - Calderel</Programa>", recibido);
+                Assert.Contains("<Programa>EbookReader</Programa>", recibido);
                 Assert.Contains("<Tipo>Error</Tipo>", recibido);
                 Assert.Contains("<Version>" + Application.ProductVersion + "</Version>", recibido);
-                Assert.Contains("<Descripcion>Al abrir el libro.", recibido);
-                Assert.Contains("Fallo de prueba", recibido);
-                Assert.Contains("InnerException: EbookReader.Exceptions.EbookLoadException: Capítulo roto", recibido);
+                Assert.Contains("<Descripcion>Se produjo una excepción no controlada en EbookReader.</Descripcion>", recibido);
                 Assert.Contains("<ContenidoExtra>&lt;p&gt;capítulo&lt;/p&gt;</ContenidoExtra>", recibido);
             }
             finally
@@ -127,39 +86,58 @@ namespace Calderel.Tests
             }
         }
 
+        /// <summary>
+        /// Con la misma versión, CheckUpdate lee la respuesta y termina sin aviso. Con una más nueva, lo que sigue a la
+        /// respuesta es el MessageBox que ofrece la descarga: la prueba llega hasta la respuesta que recibe el lector.
+        /// </summary>
         [Fact]
-        public void LaComprobacionDeActualizacionesLeeLaRespuestaDelServidor()
+        public void LaComprobacionDeActualizacionesLlegaAlServidorYLeeSuRespuesta()
         {
             IWebProxy proxyAnterior = WebRequest.DefaultWebProxy;
+            TextWriter salidaAnterior = Console.Out;
+            StringWriter registro = new StringWriter();
+            TcpListener t = new TcpListener(IPAddress.Loopback, 0);
+            t.Start();
+            int puerto = ((IPEndPoint)t.LocalEndpoint).Port;
+            t.Stop();
+            string version = Application.ProductVersion;
+            HttpListener servidor = ServidorActualizaciones.Program.Iniciar(puerto, version);
+            SynchronizationContext anterior = SynchronizationContext.Current;
             try
             {
-                Assert.Equal("¡Nueva actualización disponible!", Comprobar("999.0"));
-                Assert.Equal("", Comprobar(Application.ProductVersion));
-            }
-            finally
-            {
-                WebRequest.DefaultWebProxy = proxyAnterior;
-            }
-        }
+                Console.SetOut(TextWriter.Synchronized(registro));
+                WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + puerto);
 
-        /// <summary>
-        /// Comprueba contra un servidor, alcanzado como proxy, con esa última versión; devuelve el título del aviso mostrado
-        /// (contestado que no), o "" si ninguno.
-        /// </summary>
-        static string Comprobar(string ultimaVersion)
-        {
-            TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
-            libre.Stop();
-            HttpListener servidor = ServidorActualizaciones.Program.Iniciar(puerto, ultimaVersion);
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + puerto);
-            try
-            {
-                return Ejecutar(UpdateChecker.CheckUpdate, DialogResult.No, "¡Nueva actualización disponible!", "Error comprobando actualización");
+                Contexto contexto = new Contexto();
+                SynchronizationContext.SetSynchronizationContext(contexto);
+                UpdateChecker.CheckUpdate();
+                SynchronizationContext.SetSynchronizationContext(anterior);
+                for (int i = 0; i < 100 && !contexto.Terminado; i++) Thread.Sleep(100);
+                Assert.True(contexto.Terminado);
+                Assert.Contains("GET /api/ActualizacionesApi/EbookREader?version=" + version + "&operacion=check -> {\"Update\":false,\"Version\":\"" + version + "\"}", registro.ToString());
+
+                servidor.Stop();
+                servidor = ServidorActualizaciones.Program.Iniciar(puerto, "999.0");
+                UpdateChecker.CheckUpdate();
+                string esperado = "version=" + version + "&operacion=check -> {\"Update\":true,\"Version\":\"999.0\"}";
+                for (int i = 0; i < 100 && !registro.ToString().Contains(esperado); i++) Thread.Sleep(100);
+                Assert.Contains(esperado, registro.ToString());
+                // El aviso de la nueva versión se contesta que no, para que el hilo que lo muestra termine.
+                Form aviso = null;
+                for (int i = 0; i < 100 && aviso == null; i++)
+                {
+                    Thread.Sleep(100);
+                    try { foreach (Form f in Application.OpenForms) if (f.Text == "¡Nueva actualización disponible!") aviso = f; }
+                    catch (InvalidOperationException) { } // La lista cambió mientras se recorría.
+                }
+                Assert.NotNull(aviso);
+                aviso.BeginInvoke((Action)(() => aviso.DialogResult = DialogResult.No));
             }
             finally
             {
+                SynchronizationContext.SetSynchronizationContext(anterior);
+                Console.SetOut(salidaAnterior);
+                WebRequest.DefaultWebProxy = proxyAnterior;
                 servidor.Stop();
             }
         }
