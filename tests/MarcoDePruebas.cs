@@ -20,6 +20,8 @@ namespace Calderel.Tests
         {
             DbProviderFactories.GetFactoryClasses();
             DbConfiguration.DependencyResolver.GetService<DbProviderServices>("Devart.Data.SQLite");
+            // System.Web's first use, here on one thread: from parallel tests it can fail with a NullReferenceException.
+            System.Web.HttpUtility.UrlEncode("");
         }
     }
 }
