@@ -21,10 +21,7 @@ namespace Calderel.Tests
         /// </summary>
         public FuncionesWebTests()
         {
-            var escucha = new TcpListener(IPAddress.Loopback, 0);
-            escucha.Start();
-            _url = "http://127.0.0.1:" + ((IPEndPoint)escucha.LocalEndpoint).Port + "/";
-            escucha.Stop();
+            _url = "http://127.0.0.1:" + ServidoresTests.PuertoLibre() + "/";
             _servidor.Prefixes.Add(_url);
             _servidor.Start();
             Task.Run(() =>

@@ -23,6 +23,18 @@ namespace Calderel.Tests
     public class ServidoresTests
     {
         /// <summary>
+        /// Un puerto libre de 127.0.0.1 para los servidores de las pruebas.
+        /// </summary>
+        internal static int PuertoLibre()
+        {
+            TcpListener t = new TcpListener(IPAddress.Loopback, 0);
+            t.Start();
+            int puerto = ((IPEndPoint)t.LocalEndpoint).Port;
+            t.Stop();
+            return puerto;
+        }
+
+        /// <summary>
         /// Marca el fin de un método async void arrancado con este contexto.
         /// </summary>
         class Contexto : SynchronizationContext
@@ -96,10 +108,7 @@ namespace Calderel.Tests
             IWebProxy proxyAnterior = WebRequest.DefaultWebProxy;
             TextWriter salidaAnterior = Console.Out;
             StringWriter registro = new StringWriter();
-            TcpListener t = new TcpListener(IPAddress.Loopback, 0);
-            t.Start();
-            int puerto = ((IPEndPoint)t.LocalEndpoint).Port;
-            t.Stop();
+            int puerto = PuertoLibre();
             string version = Application.ProductVersion;
             HttpListener servidor = ServidorActualizaciones.Program.Iniciar(puerto, version);
             SynchronizationContext anterior = SynchronizationContext.Current;

@@ -41,10 +41,7 @@ namespace Calderel.Tests
         {
             var ventana = new VentanaFalsa();
             Lector.InfoEstatica.VentanaPrincipal = ventana;
-            var escucha = new TcpListener(IPAddress.Loopback, 0);
-            escucha.Start();
-            int puerto = ((IPEndPoint)escucha.LocalEndpoint).Port;
-            escucha.Stop();
+            int puerto = ServidoresTests.PuertoLibre();
 
             var host = new ServiceHost(typeof(Lector.Operaciones), new Uri("http://127.0.0.1:" + puerto + "/EbookReader"));
             host.AddServiceEndpoint(typeof(Lector.IOperaciones), new BasicHttpBinding(), "WcfEbookReader");
