@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -58,7 +59,9 @@ namespace Calderel.Tests
 
             ConfigCalderel.InicioPorPrimeraVez = false;
             ConfigCalderel.Nombre = "Ana";
+            ConfigCalderel.PasswordONCE = "clave del servicio";
             ConfigCalderel.SaveConfiguration();
+            Assert.DoesNotContain("clave del servicio", File.ReadAllText(Ficheros[0]));
             ConfigCalderel.Idioma = "es";
             ConfigCalderel.NumMaximoDescargasSimultaneas = 2;
             ConfigCalderel.UltimaDescargaDesplegablesONCE = new DateTime(2024, 3, 25, 14, 5, 0);
@@ -71,6 +74,7 @@ namespace Calderel.Tests
             ConfigCalderel.LoadConfiguration();
             Assert.False(ConfigCalderel.InicioPorPrimeraVez);
             Assert.Equal("Ana", ConfigCalderel.Nombre);
+            Assert.Equal("clave del servicio", ConfigCalderel.PasswordONCE);
             Assert.Equal("es", ConfigCalderel.Idioma);
             Assert.Equal(2, ConfigCalderel.NumMaximoDescargasSimultaneas);
             Assert.Equal(new DateTime(2024, 3, 25, 14, 5, 0), ConfigCalderel.UltimaDescargaDesplegablesONCE);
@@ -109,7 +113,7 @@ namespace Calderel.Tests
         public void SinFicheroDeUsuarioSeTomaElDeJuntoAlPrograma()
         {
             const string xml = "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"inicioPorPrimeraVez\" value=\"False\" />"
-                + "<add key=\"nombre\" value=\"Beto\" /><add key=\"velocidadPorDefecto\" value=\"4\" /></appSettings></configuration>";
+                + "<add key=\"nombre\" value=\"Beto\" /><add key=\"passwordONCE\" value=\"antigua\" /><add key=\"velocidadPorDefecto\" value=\"4\" /></appSettings></configuration>";
             File.WriteAllText(Ficheros[2], xml);
             Directory.CreateDirectory(Path.GetDirectoryName(Ficheros[3]));
             File.WriteAllText(Ficheros[3], xml);
@@ -118,11 +122,27 @@ namespace Calderel.Tests
             ConfigCalderel.LoadConfiguration();
             Assert.False(ConfigCalderel.InicioPorPrimeraVez);
             Assert.Equal("Beto", ConfigCalderel.Nombre);
+            // Una contraseña guardada en claro por una versión anterior se sigue leyendo.
+            Assert.Equal("antigua", ConfigCalderel.PasswordONCE);
             NuevoInicio(typeof(ConfigAudiobooksPlayer));
             ConfigAudiobooksPlayer.LoadConfiguration();
             Assert.False(ConfigAudiobooksPlayer.InicioPorPrimeraVez);
             Assert.Equal(4, ConfigAudiobooksPlayer.VelocidadPorDefecto);
             Assert.True(File.Exists(Ficheros[0]) && File.Exists(Ficheros[1]));
+        }
+
+        [Fact]
+        public void ReproductorConFicheroIlegibleDaElErrorDeConfiguracion()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Ficheros[1]));
+            File.WriteAllText(Ficheros[1], "<configuration><appSettings><add key=");
+            NuevoInicio(typeof(ConfigAudiobooksPlayer));
+            Assert.Throws<ConfigurationErrorsException>(() => ConfigAudiobooksPlayer.LoadConfiguration());
+
+            File.Delete(Ficheros[1]);
+            ConfigAudiobooksPlayer.LoadConfiguration();
+            File.WriteAllText(Ficheros[1], "<configuration><appSettings><add key=");
+            Assert.Throws<ConfigurationErrorsException>(() => ConfigAudiobooksPlayer.SaveConfiguration());
         }
     }
 }

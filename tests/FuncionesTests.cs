@@ -38,6 +38,12 @@ namespace Calderel.Tests
         }
 
         [Fact]
+        public void ElRegistroDeDepuracionNoFallaSinUnidadD()
+        {
+            BribeRa.Debug.Write("registro con tildes: áé");
+        }
+
+        [Fact]
         public void CookiesAFicheroYDeVueltaSinLasCaducadas()
         {
             string fichero = Path.GetTempFileName();

@@ -38,7 +38,7 @@ namespace Calderel.Tests
                         : comp == "deflate" ? new DeflateStream(ms, CompressionMode.Compress, true) : (Stream)new MemoryStream())
                         s.Write(datos, 0, datos.Length);
                     if (comp != null) { datos = ms.ToArray(); ctx.Response.AddHeader("Content-Encoding", comp); }
-                    ctx.Response.ContentType = "text/html; charset=utf-8";
+                    ctx.Response.ContentType = "text/html; charset=" + (ctx.Request.QueryString["charset"] ?? "utf-8");
                     ctx.Response.AppendHeader("Set-Cookie", "respuesta=42; path=/");
                     ctx.Response.OutputStream.Write(datos, 0, datos.Length);
                     ctx.Response.Close();
@@ -60,8 +60,8 @@ namespace Calderel.Tests
         public void GetConConsultaEnLatin1YCookiesDeIdaYVuelta()
         {
             CookieCollection recibidas;
-            string texto = FuncionesWeb.GetStringFromWeb(_url + "buscar?titulo=año uno&autor=x", Cookies(), out recibidas);
-            Assert.Equal("/buscar?titulo=a%f1o+uno&autor=x|sesion=abc||ñ", texto);
+            string texto = FuncionesWeb.GetStringFromWeb(_url + "buscar?titulo=año uno&autor=x%26y%3Dz", Cookies(), out recibidas);
+            Assert.Equal("/buscar?titulo=a%f1o+uno&autor=x%26y%3dz|sesion=abc||ñ", texto);
             Assert.Equal("42", recibidas["respuesta"].Value);
         }
 
@@ -72,6 +72,13 @@ namespace Calderel.Tests
         {
             CookieCollection recibidas;
             Assert.Equal("/?comp=" + comp + "|||ñ", FuncionesWeb.GetStringFromWeb(_url + "?comp=" + comp, null, out recibidas));
+        }
+
+        [Fact]
+        public void GetConJuegoDeCaracteresDesconocidoLeeLaPagina()
+        {
+            CookieCollection recibidas;
+            Assert.Equal("/?charset=desconocido|||ñ", FuncionesWeb.GetStringFromWeb(_url + "?charset=desconocido", null, out recibidas));
         }
 
         [Fact]

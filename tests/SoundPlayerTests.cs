@@ -97,12 +97,16 @@ namespace Calderel.Tests
             var repetido = new ManualResetEvent(false);
             bool final = false;
             SoundProgress.Start();
+            // Un segundo Start antes de Stop no deja atrás un temporizador que siga sonando.
+            var primero = (System.Timers.Timer)Campo("_tmr");
+            SoundProgress.Start();
             ((SoundPlayer)Campo("_spProgreso")).SoundPlaying += (s, e) => repetido.Set();
             Assert.True(repetido.WaitOne(10000));
             ((SoundPlayer)Campo("_spFinal")).SoundPlaying += (s, e) => final = true;
             SoundProgress.Stop();
             Assert.True(final);
             Assert.False(((System.Timers.Timer)Campo("_tmr")).Enabled);
+            Assert.False(primero.Enabled);
         }
     }
 }

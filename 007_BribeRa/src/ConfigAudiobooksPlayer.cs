@@ -33,7 +33,8 @@ namespace BribeRa {
 
             public ItemReciente(string it) {
                 it = it.Replace("@@ptyc@@", ";");
-                var items = it.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                // Empty fields are kept, so a blank title or file does not shift the others.
+                var items = it.Split(new[] { '|' }, StringSplitOptions.None);
                 for (int n = 0; n < items.Length; n++)
                     items[n] = items[n].Replace("@@brv@@", "|");
 
@@ -135,6 +136,8 @@ namespace BribeRa {
         /// SaveConfiguration.
         /// </summary>
         public static void AddItemReciente(ItemReciente it) {
+            // The stored list is loaded first, so SaveConfiguration's own load cannot replace it.
+            if (!_inicializada) LoadConfiguration();
             // Eliminar si ya existía...
             var items = GetItemsRecientes();
             // An entry counts as the same book only when both Archivo and Titulo match. The same
@@ -219,6 +222,7 @@ namespace BribeRa {
                 configuracion = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
             } catch (Exception) {
                 // No se pudo inicializar la configuración y eso es muy grave...
+                throw;
             }
 
             // True only when the configuration could be opened and it has no file behind it.
@@ -326,6 +330,7 @@ namespace BribeRa {
                 configuracion = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
             } catch (Exception) {
                 // No se pudo inicializar la configuración y eso es muy grave...
+                throw;
             }
 
             // Each setting updates the existing key or adds it when absent, so the file ends up
@@ -428,9 +433,6 @@ namespace BribeRa {
 
             // Update...
             configuracion.AppSettings.SectionInformation.ForceSave = true;
-            // Drops the cached appSettings section so later reads through ConfigurationManager
-            // load it again.
-            ConfigurationManager.RefreshSection("appSettings");
             // Without a file yet, Full writes the complete configuration. Otherwise only the
             // modified parts are written.
             if (!configuracion.HasFile) {
@@ -438,6 +440,9 @@ namespace BribeRa {
             } else {
                 configuracion.Save(ConfigurationSaveMode.Modified);
             }
+            // Drops the cached appSettings section after the save, so later reads through
+            // ConfigurationManager load the new values.
+            ConfigurationManager.RefreshSection("appSettings");
         }
     }
 }

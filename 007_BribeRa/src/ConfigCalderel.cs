@@ -3,6 +3,8 @@ using System.Configuration;
 using System.IO;
 using System.Globalization;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace BribeRa
 {
@@ -303,7 +305,7 @@ namespace BribeRa
         UsuarioONCE = null;
 
       if (conf.AppSettings.Settings["passwordONCE"] != null && !String.IsNullOrWhiteSpace(conf.AppSettings.Settings["passwordONCE"].Value))
-        PasswordONCE = conf.AppSettings.Settings["passwordONCE"].Value;
+        PasswordONCE = DescifraPassword(conf.AppSettings.Settings["passwordONCE"].Value);
       else
         PasswordONCE = null;
 
@@ -443,10 +445,11 @@ namespace BribeRa
       else
         conf.AppSettings.Settings.Add("usuarioONCE", UsuarioONCE);
 
+      // The password is written protected for the current user, never as plain text.
       if (conf.AppSettings.Settings["passwordONCE"] != null)
-        conf.AppSettings.Settings["passwordONCE"].Value = PasswordONCE;
+        conf.AppSettings.Settings["passwordONCE"].Value = CifraPassword(PasswordONCE);
       else
-        conf.AppSettings.Settings.Add("passwordONCE", PasswordONCE);
+        conf.AppSettings.Settings.Add("passwordONCE", CifraPassword(PasswordONCE));
 
       // A missing date is written as null. A present date uses the same es-ES format that
       // LoadConfiguration parses.
@@ -475,16 +478,45 @@ namespace BribeRa
       // change.
       conf.AppSettings.SectionInformation.ForceSave = true;
 
-      // Refreshing drops the cached section, so later reads through ConfigurationManager see the
-      // new values.
-      ConfigurationManager.RefreshSection("appSettings");
-
       // A file that does not exist yet is written in full. An existing file only receives the
       // modified entries.
       if (!conf.HasFile)
         conf.Save(ConfigurationSaveMode.Full);
       else
         conf.Save(ConfigurationSaveMode.Modified);
+
+      // Refreshing after the save drops the cached section, so later reads through
+      // ConfigurationManager see the new values.
+      ConfigurationManager.RefreshSection("appSettings");
+    }
+
+    /// <summary>
+    /// Protects the password for the current user (DPAPI) and returns it as Base64.
+    /// </summary>
+    private static string CifraPassword(string password)
+    {
+      if (password == null) return null;
+      return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(password), null, DataProtectionScope.CurrentUser));
+    }
+
+    /// <summary>
+    /// Reverses CifraPassword. A value that is not a protected one was saved as plain text by an
+    /// earlier version and is read as it stands.
+    /// </summary>
+    private static string DescifraPassword(string valor)
+    {
+      try
+      {
+        return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(valor), null, DataProtectionScope.CurrentUser));
+      }
+      catch (FormatException)
+      {
+        return valor;
+      }
+      catch (CryptographicException)
+      {
+        return valor;
+      }
     }
   }
 }

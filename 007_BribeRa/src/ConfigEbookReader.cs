@@ -58,6 +58,8 @@ namespace BribeRa {
         /// saves all settings.
         /// </summary>
         public static void AddItemReciente(ItemReciente it ) {
+            // The stored list is loaded first, so SaveConfiguration's own load cannot replace it.
+            if ( !_inicializada ) LoadConfiguration();
             ItemRecienteCollection rc = GetItemsRecientes();
 
             // Deferred query: each Any() re-evaluates against the shrinking list, so the loop ends
@@ -220,9 +222,9 @@ namespace BribeRa {
                 // split already consumed every real ";".
                 it = it.Replace( "@@ptyc@@" , ";" );
 
-                // Empty fields are dropped by RemoveEmptyEntries, so a blank title shifts the file
-                // into index 0; fewer than two fields throws IndexOutOfRangeException.
-                String [] its = it.Split( new Char [] { '|' } , StringSplitOptions.RemoveEmptyEntries );
+                // Empty fields are kept, so a blank title does not shift the file into index 0;
+                // fewer than two fields throws IndexOutOfRangeException.
+                String [] its = it.Split( new Char [] { '|' } , StringSplitOptions.None );
 
                 // "|" is restored only after splitting on "|", so an escaped bar inside a field
                 // never splits it.

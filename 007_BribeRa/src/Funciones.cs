@@ -269,11 +269,13 @@ namespace BribeRa
       OperatingSystem os = Environment.OSVersion;
       StringBuilder text = new StringBuilder();
 
-      object osname = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem")
-      .Get()
-      .OfType<ManagementObject>()
-      .Select(x => x.GetPropertyValue("Caption"))
-      .First();
+      object osname;
+      using (ManagementObjectSearcher buscador = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem"))
+      using (ManagementObjectCollection resultados = buscador.Get())
+        osname = resultados
+        .OfType<ManagementObject>()
+        .Select(x => x.GetPropertyValue("Caption"))
+        .First();
 
       osname = osname != null ? osname.ToString() : "Unknown";
 
@@ -296,7 +298,18 @@ namespace BribeRa
       try
       {
         System.Security.AccessControl.DirectorySecurity ds = Directory.GetAccessControl(folderPath);
-        return true;
+        // Reading the ACL is not enough: a rule for the user or one of the user's groups must
+        // allow writing, and a denying rule wins.
+        System.Security.Principal.WindowsIdentity usuario = System.Security.Principal.WindowsIdentity.GetCurrent();
+        bool permitido = false;
+        foreach (System.Security.AccessControl.FileSystemAccessRule regla in ds.GetAccessRules(true, true, typeof(System.Security.Principal.SecurityIdentifier)))
+        {
+          if (!regla.IdentityReference.Equals(usuario.User) && !usuario.Groups.Contains(regla.IdentityReference)) continue;
+          if ((regla.FileSystemRights & System.Security.AccessControl.FileSystemRights.WriteData) == 0) continue;
+          if (regla.AccessControlType == System.Security.AccessControl.AccessControlType.Deny) return false;
+          permitido = true;
+        }
+        return permitido;
       }
       catch (UnauthorizedAccessException)
       {

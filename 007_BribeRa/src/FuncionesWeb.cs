@@ -1,5 +1,6 @@
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Management;
 using System.Text;
@@ -46,11 +47,11 @@ namespace BribeRa
                 // Only the text after the first "?" is re-encoded; the path and host are kept as
                 // given.
                 string query = url.Substring(url.IndexOf("?") + 1);
-                query = System.Web.HttpUtility.UrlDecode(query, System.Text.Encoding.UTF8); //de nuestro Encoding UTF-8 a string
-                // The query is decoded as UTF-8 and then encoded again as Latin-1. Encoding also
-                // escapes the separators, so "&" and "=" are put back. A value holding an encoded
-                // "&" or "=" is therefore split apart.
-                query = System.Web.HttpUtility.UrlEncode(query, iso).Replace("%26", "&").Replace("%3d", "=");  //de string a URLEncoding ISO
+                // Each name and value is decoded as UTF-8 and encoded again as Latin-1 on its own,
+                // between the "&" and "=" separators, so an encoded "&" or "=" inside a value
+                // stays encoded.
+                query = string.Join("&", query.Split('&').Select(par => string.Join("=", par.Split('=').Select(parte =>
+                    System.Web.HttpUtility.UrlEncode(System.Web.HttpUtility.UrlDecode(parte, System.Text.Encoding.UTF8), iso)).ToArray())).ToArray());  //de UTF-8 a URLEncoding ISO
 
                 url = url.Substring(0, url.IndexOf("?") + 1) + query;
             }
@@ -97,8 +98,7 @@ namespace BribeRa
                 stream = GetStreamForResponse(response);
 
                 string postResult = "";
-                // Encoding.GetEncoding throws when CharacterSet is empty or unknown.
-                using (StreamReader sr = new StreamReader(stream, Encoding.GetEncoding(response.CharacterSet)))
+                using (StreamReader sr = new StreamReader(stream, GetEncodingForResponse(response)))
                 {
                     postResult = sr.ReadToEnd();
                 }
@@ -138,6 +138,21 @@ namespace BribeRa
                     break;
             }
             return stream;
+        }
+
+        /// <summary>
+        /// The reply's charset, or UTF-8 when the reply names none or one that is not known.
+        /// </summary>
+        private static Encoding GetEncodingForResponse(HttpWebResponse webResponse)
+        {
+            try
+            {
+                return Encoding.GetEncoding(webResponse.CharacterSet);
+            }
+            catch (System.ArgumentException)
+            {
+                return Encoding.UTF8;
+            }
         }
 
         public static string GetStringFromWebWithPost(string url, string post_data, bool allowRedirectInResponse, CookieCollection cc_request, out CookieCollection cc_response)
@@ -211,7 +226,7 @@ namespace BribeRa
 
                 // This reader is never disposed. Only the response is closed, in the finally
                 // block.
-                sr = new StreamReader(stream, Encoding.GetEncoding(response.CharacterSet));
+                sr = new StreamReader(stream, GetEncodingForResponse(response));
 
                 string postResult = sr.ReadToEnd();
                 urlFinal = response.ResponseUri.AbsoluteUri;

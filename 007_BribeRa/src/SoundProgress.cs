@@ -51,8 +51,9 @@ namespace BribeRa
         public static void Start()
         {
             InicializarSonido();
-            // Each Start makes a new timer and drops the old one without stopping it. Calling
-            // Start twice without Stop leaves two timers playing.
+            // Each Start makes a new timer; the one it replaces is stopped first, so Start twice
+            // without Stop leaves a single timer playing.
+            _tmr.Stop();
             _tmr = new Timer();
             _tmr.Interval = 1000;
             _tmr.Elapsed += new ElapsedEventHandler(_tmr_Elapsed);

@@ -56,12 +56,21 @@ namespace BribeRa
 
     
 
+    /// <summary>
+    /// A log that cannot be written (no D drive, no rights) is skipped, so logging never fails
+    /// its caller.
+    /// </summary>
     public static void Write(string text)
     {
       if (activado)
         lock (objetoBloqueo)
         {
-          File.AppendAllText(@"d:\log.txt", DateTime.Now.ToString("HH:mm:ss") + ": " + text + Environment.NewLine, Encoding.ASCII);
+          try
+          {
+            File.AppendAllText(@"d:\log.txt", DateTime.Now.ToString("HH:mm:ss") + ": " + text + Environment.NewLine, Encoding.UTF8);
+          }
+          catch (IOException) { }
+          catch (UnauthorizedAccessException) { }
         }
     }
   }
