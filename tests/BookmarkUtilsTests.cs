@@ -44,7 +44,8 @@ namespace Calderel.Tests
             Bookmark ultima = BookmarkUtils.GetUltimaPosicion(_libro);
             Assert.Equal("Sección 1.1", ultima.Capitulo);
             Assert.Equal(15, ultima.SourceIndex);
-            Assert.Equal(3, BookmarkUtils.GetNumBookmarks(_libro));
+            // Como GetBookmarks, sin la última posición.
+            Assert.Equal(2, BookmarkUtils.GetNumBookmarks(_libro));
         }
 
         [Fact]

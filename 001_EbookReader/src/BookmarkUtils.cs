@@ -79,10 +79,9 @@ namespace EbookReader {
 		public static int GetNumBookmarks(IBook l) {
 			using (var db = EbookReaderEntities.Create()) {
 				string id = l.GetIdParaBookmark();
-				// Counts every row for the book, including the last-position entry that
-				// GetBookmarks leaves out.
+				// Like GetBookmarks, leaves out the last-position entry.
 				return (from im in db.Marcas
-				        where (im.IdentificadorLibro == id)
+				        where (im.Nombre != NOMBRE_ULTIMA_POSICION && im.IdentificadorLibro == id)
 				        select im).Count();
 			}
 		}

@@ -243,7 +243,7 @@ namespace EbookReader {
             CtContenidoAgregarMarcador.AccessibleDescription = "AGregar marcador...";
             CtContenidoAgregarMarcador.AccessibleName = "AGregar marcador...";
             CtContenidoAgregarMarcador.Name = "CtContenidoAgregarMarcador";
-            CtContenidoAgregarMarcador.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.M;
+            CtContenidoAgregarMarcador.ShortcutKeys = System.Windows.Forms.Keys.Control | System.Windows.Forms.Keys.Shift | System.Windows.Forms.Keys.A;
             CtContenidoAgregarMarcador.Size = new System.Drawing.Size(213, 22);
             CtContenidoAgregarMarcador.Text = "&Agregar marcador...";
             CtContenidoAgregarMarcador.Click += CtContenidoAgregarMarcador_Click;

@@ -160,6 +160,7 @@ namespace EbookReader {
                         // registration do not survive next to the new command.
                         Microsoft.Win32.RegistryKey keyEliminar = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey("ebookReaderFiles");
                         if (keyEliminar != null) {
+                            keyEliminar.Close();
                             Microsoft.Win32.Registry.ClassesRoot.DeleteSubKeyTree("ebookReaderFiles");
                         }
                         key = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(@"ebookReaderFiles\shell\open\command");

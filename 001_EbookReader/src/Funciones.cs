@@ -23,9 +23,10 @@ namespace EbookReader
             // Every path after this point calls SoundProgress.Stop(true), both on success and
             // inside the catch.
             SoundProgress.Start();
+            QuamelioReporting.OperacionesClient op = null;
             try
             {
-                QuamelioReporting.OperacionesClient op = new QuamelioReporting.OperacionesClient();
+                op = new QuamelioReporting.OperacionesClient();
                 QuamelioReporting.Report r = new QuamelioReporting.Report();
                 StringBuilder sb = new StringBuilder();
                 r.Tipo = QuamelioReporting.Report.ReportTypes.Error;
@@ -69,11 +70,13 @@ namespace EbookReader
                     await TaskEx.Run(delegate() { op.EnviarReport(r); });
                 else
                     op.EnviarReport(r);
+                op.Close();
                 SoundProgress.Stop(true);
                 MessageBox.Show("¡Gracias por enviarnos el error!", "Enviado.", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
             catch (Exception)
             {
+                if (op != null) op.Abort();
                 SoundProgress.Stop(true);
                 MessageBox.Show("Se produjo un error al enviar el error. Si lo deseas, envíame un e-mail a: \"soporte@lectorlibros.example\" para informarme de qué estabas haciendo cuando el error ocurrió.", "¡Error!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }

@@ -58,6 +58,22 @@ namespace EbookReader
             return false;
         }
         /// <summary>
+        /// Asks the first instance whether it is ready. While its pipe is not open the call fails;
+        /// the failed channel is replaced by a new one and the answer is false.
+        /// </summary>
+        private static bool EstaActivo(ChannelFactory<IOperaciones> factory, ref IOperaciones proxy)
+        {
+            try
+            {
+                return proxy.EstaActivo();
+            }
+            catch (CommunicationException)
+            {
+                proxy = factory.CreateChannel();
+                return false;
+            }
+        }
+        /// <summary>
         /// Criterio: Confíar sólo en los certificados que contengan la clave pública CERT_PUBLIC_KEY, para evitar ataques MITM.
         /// </summary>
         [STAThread]
@@ -83,13 +99,14 @@ namespace EbookReader
                     if (File.Exists(args[0]))
                     {
                         // Waits up to 5000 ms in steps of 100 ms, which is 50 attempts. The
-                        // counter value is what tells a ready instance apart from a timeout.
+                        // last answer, not the counter, tells a ready instance apart from a timeout.
                         int milliSecCounter = 0;
+                        bool activo;
                         ChannelFactory<IOperaciones> namedPipeFactory = new ChannelFactory<IOperaciones>(new NetNamedPipeBinding(), new EndpointAddress("net.pipe://localhost/EbookReader/WcfEbookReader"));
                         IOperaciones pipeProxy = namedPipeFactory.CreateChannel();
-                        // If the first instance is not listening yet, EstaActivo throws instead of
-                        // returning false. That exception is not caught here.
-                        while (!pipeProxy.EstaActivo() && milliSecCounter < 5000)
+                        // If the first instance is not listening yet, EstaActivo fails; that counts
+                        // as not ready and the wait goes on.
+                        while (!(activo = EstaActivo(namedPipeFactory, ref pipeProxy)) && milliSecCounter < 5000)
                         {
                             System.Threading.Thread.Sleep(100);
                             milliSecCounter += 100;
@@ -97,7 +114,7 @@ namespace EbookReader
                         // The book is handed over only if EstaActivo returned true within the time
                         // limit. Otherwise the user gets an error and this second process just
                         // exits.
-                        if (milliSecCounter < 5000)
+                        if (activo)
                         {
                             pipeProxy.AbreLibro(args[0]);
                             namedPipeFactory.Close();
