@@ -62,7 +62,9 @@ namespace Calderel.Tests
                 Assert.Equal("/libros/uno.epub", libro.Ruta);
                 proxy.CierraLibroActual();
                 Assert.False(proxy.HayLibroAbierto());
-                Assert.ThrowsAny<FaultException>(() => proxy.AbreLibro(""));
+                // El fallo llega como el declarado en el contrato.
+                var fallo = Assert.Throws<FaultException<Lector.WcfException>>(() => proxy.AbreLibro(""));
+                Assert.Equal("Error al cambiar el libro: ruta", fallo.Detail.Message);
                 factory.Close();
             }
             finally
@@ -80,8 +82,8 @@ namespace Calderel.Tests
             op.AbreLibro("a.epub");
             op.AbreLibro("b.epub");
             Assert.Equal(new[] { "Abre a.epub", "Cierra a.epub", "Abre b.epub" }, ventana.Llamadas);
-            var exc = Assert.Throws<Lector.WcfException>(() => op.AbreLibro(null));
-            Assert.IsType<ArgumentException>(exc.InnerException);
+            var exc = Assert.Throws<FaultException<Lector.WcfException>>(() => op.AbreLibro(null));
+            Assert.Equal("Error al cambiar el libro: ruta", exc.Detail.Message);
         }
 
         [Fact]
@@ -96,8 +98,8 @@ namespace Calderel.Tests
             op.CierraLibroActual();
             op.AbreLibro("b.zip");
             Assert.Equal(new[] { "Cierra a.zip", "Abre a.zip", "Cierra a.zip", "Abre b.zip" }, ventana.Llamadas);
-            var exc = Assert.Throws<Reproductor.WcfException>(() => op.AbreLibro(""));
-            Assert.IsType<ArgumentException>(exc.InnerException);
+            var exc = Assert.Throws<FaultException<Reproductor.WcfException>>(() => op.AbreLibro(""));
+            Assert.Equal("Error al cambiar el libro: ruta", exc.Detail.Message);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.ServiceModel;
 
 namespace Calderel.Desktop.WcfLibrary.AudiobooksPlayer
 {
@@ -37,9 +38,9 @@ namespace Calderel.Desktop.WcfLibrary.AudiobooksPlayer
             }
             catch (Exception exc)
             {
-                // Wrapping lets the declared fault contract carry the error instead of a generic
-                // fault.
-                throw new WcfException("Error al cambiar el libro.", exc);
+                // Thrown as the declared fault contract, so clients receive it typed instead of a
+                // generic fault.
+                throw new FaultException<WcfException>(new WcfException("Error al cambiar el libro: " + exc.Message, null), "Error al cambiar el libro.");
             }
         }
     }

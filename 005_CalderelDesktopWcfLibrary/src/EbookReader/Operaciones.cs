@@ -42,7 +42,8 @@ namespace Calderel.Desktop.WcfLibrary.EbookReader
             }
             catch (Exception exc)
             {
-                throw new WcfException("Error al cambiar el libro.", exc);
+                // Thrown as the declared fault contract, so clients receive it typed.
+                throw new FaultException<WcfException>(new WcfException("Error al cambiar el libro: " + exc.Message, null), "Error al cambiar el libro.");
             }
         }
 
