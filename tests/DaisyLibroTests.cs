@@ -99,7 +99,8 @@ namespace Calderel.Tests
                 { "a.smil", Smil("2.5", "", Par("ta1", Audio("tono.mp3", "0.000", "1.000"), Audio("tono.mp3", "1.000", "1.500")), Par("ta2", Audio("tono.mp3", "1.500", "2.500")), Par("ta3", Audio("falta.mp3", "0.000", "1.000"))) },
                 // Un & suelto: no es XML bien formado, se lee por expresiones regulares.
                 { "b.smil", Smil("1.0", "<meta name=\"title\" content=\"Uno & Uno\"/>", Par("tb1", Audio("tono.mp3", "0.000", "0.400"), Audio("tono.mp3", "0.400", "1.000"))) },
-                { "c.smil", Smil("1.0", "", Par("tc1", Audio("tono.mp3", "0.000", "1.000"))) },
+                // Un tiempo de una sola cifra y sin decimales.
+                { "c.smil", Smil("1.0", "", Par("tc1", Audio("tono.mp3", "0", "1.000"))) },
                 { "d.smil", Smil("0.5", "", Par("td1", Audio("tono.mp3", "0.000", "0.500"))) },
                 { "e.smil", Smil("4.0", "", Par("te1", Audio("tono2.mp3", "0.000", "1.000"))) },
             };
@@ -108,13 +109,13 @@ namespace Calderel.Tests
             return ficheros;
         }
 
-        string Zip(string nombre, Dictionary<string, byte[]> entradas)
+        string Zip(string nombre, Dictionary<string, byte[]> entradas, CompressionMethod metodo = CompressionMethod.Deflated)
         {
             string ruta = Path.Combine(tmp, nombre);
             using (var zip = new ZipOutputStream(File.Create(ruta)))
                 foreach (var e in entradas)
                 {
-                    zip.PutNextEntry(new ZipEntry(e.Key));
+                    zip.PutNextEntry(new ZipEntry(e.Key) { CompressionMethod = metodo });
                     zip.Write(e.Value, 0, e.Value.Length);
                 }
             return ruta;
@@ -156,9 +157,20 @@ namespace Calderel.Tests
 
             var zip = new Dictionary<string, byte[]>();
             foreach (var f in FicherosLibro()) zip.Add("libro/" + f.Key, f.Value);
-            Libro libroZip = DaisyUtils.GetLibro(Zip("libro.zip", zip));
+            string rutaZip = Zip("libro.zip", zip);
+            Libro libroZip = DaisyUtils.GetLibro(rutaZip);
             Assert.Equal(Resumen(libro), Resumen(libroZip));
             Assert.Equal("libro/", libroZip.Discos[0].RutaEnZip);
+            // El zip queda cerrado tras la lectura.
+            using (File.Open(rutaZip, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+
+            // El ncc en la raíz del zip, con las entradas guardadas sin comprimir.
+            string rutaRaiz = Zip("raiz.zip", FicherosLibro(), CompressionMethod.Stored);
+            Libro libroRaiz = DaisyUtils.GetLibro(rutaRaiz);
+            Assert.Equal(Resumen(libro), Resumen(libroRaiz));
+            Assert.Equal("", libroRaiz.Discos[0].RutaEnZip);
+            using (var zf = new ZipFile(rutaRaiz))
+                Assert.Equal(File.ReadAllBytes(Mp3), DaisyUtils.GetStreamFromZip(zf, "tono.mp3").ToArray());
         }
 
         [Fact]
@@ -187,7 +199,8 @@ namespace Calderel.Tests
             string ncc;
             Assert.Equal(DaisyUtils.ZipNCCResults.OK, DaisyUtils.GetNccFileFromZip(Zip("ok.zip", new Dictionary<string, byte[]> { { "libro/ncc.html", x }, { "libro/a.smil", x } }), out ncc));
             Assert.Equal("libro/ncc.html", ncc);
-            Assert.Equal(DaisyUtils.ZipNCCResults.NotFound, DaisyUtils.GetNccFileFromZip(Zip("raiz.zip", new Dictionary<string, byte[]> { { "ncc.html", x } }), out ncc));
+            Assert.Equal(DaisyUtils.ZipNCCResults.OK, DaisyUtils.GetNccFileFromZip(Zip("raiz.zip", new Dictionary<string, byte[]> { { "ncc.html", x } }), out ncc));
+            Assert.Equal("ncc.html", ncc);
             Assert.Equal(DaisyUtils.ZipNCCResults.NotFound, DaisyUtils.GetNccFileFromZip(Zip("sin.zip", new Dictionary<string, byte[]> { { "libro/a.smil", x } }), out ncc));
             Assert.Equal(DaisyUtils.ZipNCCResults.MultipleNCC, DaisyUtils.GetNccFileFromZip(Zip("dos.zip", new Dictionary<string, byte[]> { { "uno/ncc.html", x }, { "dos/ncc.html", x } }), out ncc));
             File.WriteAllText(Path.Combine(tmp, "roto.zip"), "no es un zip");
@@ -199,6 +212,13 @@ namespace Calderel.Tests
         {
             var doc = DaisyUtils.GetXMLDaisy("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"xhtml1-transitional.dtd\">\n<html>\n<head><title>a&nbsp;b</title></head>\n<body></body>\n</html>");
             Assert.Equal("a\u00a0b", doc.DocumentElement["head"]["title"].InnerText);
+        }
+
+        [Fact]
+        public void GetXMLDaisyConCabeceraEnMayusculasOSinCabecera()
+        {
+            Assert.Equal("t", DaisyUtils.GetXMLDaisy("<HTML>\n<HEAD><title>t</title></HEAD>\n<BODY></BODY>\n</HTML>").DocumentElement["head"]["title"].InnerText);
+            Assert.Equal("Uno", DaisyUtils.GetXMLDaisy("<html>\n<body><h1>Uno</h1></body>\n</html>").DocumentElement["body"]["h1"].InnerText);
         }
 
         [Fact]

@@ -91,6 +91,7 @@ namespace Calderel.BookFormats.Daisy
                 ZipNCCResults res = GetNccFileFromZip(ruta, out sRutaZip);
                 if (res != ZipNCCResults.OK)
                 {
+                    zf.Close();
                     switch (res)
                     {
                         case ZipNCCResults.NotFound:
@@ -104,7 +105,9 @@ namespace Calderel.BookFormats.Daisy
                 }
                 else
                 {
-                    sContenidoNCC = GetFileTextFromZip(zf, sRutaZip);
+                    // The zip is only read for the NCC here; it is closed on leaving, also on error.
+                    using (zf)
+                        sContenidoNCC = GetFileTextFromZip(zf, sRutaZip);
                 }
             }
             else
@@ -219,8 +222,9 @@ namespace Calderel.BookFormats.Daisy
             else
                 disco.Origen = Path.GetDirectoryName(ruta);
 
+            // An NCC at the root of the zip gives an empty folder, not "/".
             if (esZipResult)
-                disco.RutaEnZip = Path.GetDirectoryName(sRutaZip) + "/";
+                disco.RutaEnZip = sRutaZip.Substring(0, sRutaZip.Length - "ncc.html".Length);
 
             disco.Libro = libro;
 
@@ -380,7 +384,7 @@ namespace Calderel.BookFormats.Daisy
             #region definir variables
             string sContenidoSMIL;
             int nNumClip = 1;
-            Regex regExpSegundos = new Regex(@"^npt\=(?<secs>\d+\.?\d+)s$", RegexOptions.Compiled);
+            Regex regExpSegundos = new Regex(@"^npt\=(?<secs>\d+\.?\d*)s$", RegexOptions.Compiled);
             XDocument xSmil = new XDocument();
 
 
@@ -559,7 +563,8 @@ namespace Calderel.BookFormats.Daisy
         public static ZipNCCResults GetNccFileFromZip(string zip_path, out string ncc_path)
         {
             ZipFile zf;
-            List<string> CarpetasEnLaRaiz = new List<string>();
+            // The root itself ("") is searched as well as its folders.
+            List<string> CarpetasEnLaRaiz = new List<string> { "" };
             int entryFound = -1;
             List<int> ArchivosEncontrados = new List<int>();
             ncc_path = null;
@@ -638,7 +643,7 @@ namespace Calderel.BookFormats.Daisy
 
                     string sTmp;
                     byte[] data;
-                    using (var s = (zf.GetInputStream(entry) as ICSharpCode.SharpZipLib.Zip.Compression.Streams.InflaterInputStream))
+                    using (var s = zf.GetInputStream(entry))
                     {
                         data = new byte[entry.Size];
                         ReadWholeArray(s, data);
@@ -666,7 +671,7 @@ namespace Calderel.BookFormats.Daisy
                 ZipEntry entry = zf[entryFound];
 
                 byte[] data;
-                using (var s = (zf.GetInputStream(entry) as ICSharpCode.SharpZipLib.Zip.Compression.Streams.InflaterInputStream))
+                using (var s = zf.GetInputStream(entry))
                 {
                     data = new byte[entry.Size];
                     ReadWholeArray(s, data);
@@ -686,7 +691,9 @@ namespace Calderel.BookFormats.Daisy
         public static XmlDocument GetXMLDaisy(string contenidoFichero)
         {
             string sDoctype = null;
-            int pos = contenidoFichero.IndexOf("<head");
+            // The head tag in any case; without one, the document is taken from its body.
+            int pos = contenidoFichero.IndexOf("<head", StringComparison.InvariantCultureIgnoreCase);
+            if (pos < 0) pos = contenidoFichero.IndexOf("<body", StringComparison.InvariantCultureIgnoreCase);
             string sInicioHtml = contenidoFichero.Substring(0, pos);
             if (sInicioHtml.Contains("<!DOCTYPE"))
             {
@@ -733,7 +740,7 @@ namespace Calderel.BookFormats.Daisy
             contenidoFichero = contenidoFichero.Substring(pos);
             contenidoFichero = contenidoFichero.Substring(0, contenidoFichero.LastIndexOf("</body", StringComparison.InvariantCultureIgnoreCase) + 7);
             contenidoFichero = (!string.IsNullOrEmpty(sDoctype) ? sDoctype + Environment.NewLine : "") + "<html " + " xmlns=\"http://www.w3.org/1999/xhtml\">" + Environment.NewLine + contenidoFichero + Environment.NewLine + "</html>";
-            contenidoFichero = contenidoFichero.Replace("<BODY>", "<body>").Replace("</BODY>", "</body>");
+            contenidoFichero = contenidoFichero.Replace("<HEAD>", "<head>").Replace("</HEAD>", "</head>").Replace("<BODY>", "<body>").Replace("</BODY>", "</body>");
             contenidoFichero = contenidoFichero.Replace(" & ", " &amp; ");
 
             Regex regFixErrXML = new Regex(@"\<(?<blablabla>.+?)\s(?<atributo>.+?)\=\""(?<valor>[^\""]+?)\""(?<letra>[a-zA-Z0-9])",RegexOptions.IgnoreCase | RegexOptions.Multiline |RegexOptions.Compiled);
@@ -794,63 +801,70 @@ namespace Calderel.BookFormats.Daisy
                 zf = new ZipFile(dc.Origen);
             }
 
-            foreach (XmlNode el in dc.NodoDatosDaisy.ChildNodes)
+            // The zip is closed in finally, so a chapter that fails to load does not leave it open.
+            try
             {
-                if (el.Name.Length == 2 && el.Name.StartsWith("h", true, CultureInfo.InvariantCulture) && Regex.IsMatch(el.Name.Substring(1, 1), @"\d"))
+                foreach (XmlNode el in dc.NodoDatosDaisy.ChildNodes)
                 {
-
-                    int nNivel = Int32.Parse(el.Name.Substring(1, 1));
-                    XmlNode eTagA = el.SelectSingleNode(GetNsPath("a", dc.NManager), dc.NManager);
-                    if (eTagA == null)
-                        eTagA = el.SelectSingleNode(GetNsPath("A", dc.NManager), dc.NManager);
-
-                    Capitulo cp = new Capitulo();
-                    cp.Disco = dc;
-                    cp.Libro = dc.Libro;
-                    string hrefValue = eTagA.Attributes["href"].Value;
-                    hrefValue = hrefValue.Substring(0, hrefValue.IndexOf(@"#"));
-                    cp.FicheroSmil = hrefValue;
-                    cp.Nombre = eTagA.InnerText.Trim();
-                    pCapituloActual++;
-                    cp.Num = pCapituloActual;
-                    cp.Nivel = nNivel;
-                    ObtenerClipsCapitulo(cp, zf);
-                    cp.FicheroMp3 = cp.Clips.Select(clp => clp.Fichero).FirstOrDefault();
-                    cp.Duracion = ObtenerDuracionCapitulo(cp, zf);
-                    dc.TodosCapitulos.Add(cp);
-
-                    if (dc.Capitulos.Count > 0)
+                    if (el.Name.Length == 2 && el.Name.StartsWith("h", true, CultureInfo.InvariantCulture) && Regex.IsMatch(el.Name.Substring(1, 1), @"\d"))
                     {
-                        Capitulo cp_ultcap = dc.Capitulos.LastOrDefault();
-                        for (; cp_ultcap.Capitulos != null && cp_ultcap.Capitulos.Count > 0; cp_ultcap = cp_ultcap.Capitulos.LastOrDefault())
-                        { }
 
-                        if (cp_ultcap.Nivel < cp.Nivel)
-                        {
-                            cp.Padre = cp_ultcap;
-                            cp_ultcap.Capitulos.Add(cp);
-                        }
-                        else if (cp_ultcap.Nivel == cp.Nivel)
-                        {
-                            cp.Padre = cp_ultcap.Padre;
-                            cp_ultcap.Padre.Capitulos.Add(cp);
-                        }
-                        else if (cp_ultcap.Nivel > cp.Nivel)
-                        {
-                            for (; cp_ultcap.Nivel > cp.Nivel; cp_ultcap = (Capitulo)cp_ultcap.Padre) { }
-                            cp.Padre = cp_ultcap.Padre;
-                            cp_ultcap.Padre.Capitulos.Add(cp);
-                        }
-                    }
-                    else
-                    {
-                        cp.Padre = dc;
-                        dc.Capitulos.Add(cp);
-                    }
+                        int nNivel = Int32.Parse(el.Name.Substring(1, 1));
+                        XmlNode eTagA = el.SelectSingleNode(GetNsPath("a", dc.NManager), dc.NManager);
+                        if (eTagA == null)
+                            eTagA = el.SelectSingleNode(GetNsPath("A", dc.NManager), dc.NManager);
 
+                        Capitulo cp = new Capitulo();
+                        cp.Disco = dc;
+                        cp.Libro = dc.Libro;
+                        string hrefValue = eTagA.Attributes["href"].Value;
+                        hrefValue = hrefValue.Substring(0, hrefValue.IndexOf(@"#"));
+                        cp.FicheroSmil = hrefValue;
+                        cp.Nombre = eTagA.InnerText.Trim();
+                        pCapituloActual++;
+                        cp.Num = pCapituloActual;
+                        cp.Nivel = nNivel;
+                        ObtenerClipsCapitulo(cp, zf);
+                        cp.FicheroMp3 = cp.Clips.Select(clp => clp.Fichero).FirstOrDefault();
+                        cp.Duracion = ObtenerDuracionCapitulo(cp, zf);
+                        dc.TodosCapitulos.Add(cp);
+
+                        if (dc.Capitulos.Count > 0)
+                        {
+                            Capitulo cp_ultcap = dc.Capitulos.LastOrDefault();
+                            for (; cp_ultcap.Capitulos != null && cp_ultcap.Capitulos.Count > 0; cp_ultcap = cp_ultcap.Capitulos.LastOrDefault())
+                            { }
+
+                            if (cp_ultcap.Nivel < cp.Nivel)
+                            {
+                                cp.Padre = cp_ultcap;
+                                cp_ultcap.Capitulos.Add(cp);
+                            }
+                            else if (cp_ultcap.Nivel == cp.Nivel)
+                            {
+                                cp.Padre = cp_ultcap.Padre;
+                                cp_ultcap.Padre.Capitulos.Add(cp);
+                            }
+                            else if (cp_ultcap.Nivel > cp.Nivel)
+                            {
+                                for (; cp_ultcap.Nivel > cp.Nivel; cp_ultcap = (Capitulo)cp_ultcap.Padre) { }
+                                cp.Padre = cp_ultcap.Padre;
+                                cp_ultcap.Padre.Capitulos.Add(cp);
+                            }
+                        }
+                        else
+                        {
+                            cp.Padre = dc;
+                            dc.Capitulos.Add(cp);
+                        }
+
+                    }
                 }
             }
-            if (zf != null) zf.Close();
+            finally
+            {
+                if (zf != null) zf.Close();
+            }
         }
 
         static void ObtenerPaginasDisco(Disco d)

@@ -81,7 +81,7 @@ namespace Calderel.BookFormats.Daisy
 
                 // Case-insensitive suffix test on the whole path, e.g. "C:\libros\obra.ZIP" gives
                 // true; a folder path gives false.
-                return this.Origen.ToLower().EndsWith("zip"); 
+                return this.Origen.ToLower().EndsWith(".zip"); 
             }
         }
 

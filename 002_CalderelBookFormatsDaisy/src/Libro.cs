@@ -140,7 +140,7 @@ namespace Calderel.BookFormats.Daisy
                 }
 
                 Nullable<int> lastCapNum;
-                Disco lastDisco = Discos.LastOrDefault();
+                Disco lastDisco = Discos == null ? null : Discos.LastOrDefault();
                 if (lastDisco == null)
                 {
                     lastCapNum = 0;
