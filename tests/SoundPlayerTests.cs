@@ -80,6 +80,19 @@ namespace Calderel.Tests
         }
 
         [Fact]
+        public void DesdeFlujoTerminadoAlLiberarCierraElFlujo()
+        {
+            MemoryStream ms = Wav(1);
+            var sp = new SoundPlayer(ms);
+            var fin = new ManualResetEvent(false);
+            sp.SoundFinished += (s, e) => fin.Set();
+            sp.PlaySound();
+            Assert.True(fin.WaitOne(10000));
+            sp.Dispose();
+            Assert.False(ms.CanRead);
+        }
+
+        [Fact]
         public void OrigenAusenteOIlegibleLanza()
         {
             Assert.Throws<FileNotFoundException>(() => new SoundPlayer(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "no-existe.wav")));

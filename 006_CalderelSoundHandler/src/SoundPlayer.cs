@@ -57,8 +57,8 @@ namespace Calderel.SoundHandler
         /// </summary>
         SYNCPROC scFinalizar;
         /// <summary>
-        /// Set by the end sync and cleared by PlaySound; while set, Stop skips BASS_ChannelStop,
-        /// SoundState reports Stopped and Dispose frees nothing.
+        /// Set by the end sync and cleared by PlaySound; while set, Stop skips BASS_ChannelStop
+        /// and SoundState reports Stopped.
         /// </summary>
         bool _sonidoFinalizado;
         /// <summary>
@@ -168,6 +168,9 @@ namespace Calderel.SoundHandler
                 // pull data from this one.
                 bassFlag = BASSFlag.BASS_STREAM_PRESCAN | BASSFlag.BASS_STREAM_DECODE;
                 this.soundChannel = Bass.BASS_StreamCreateFile(this.FileSource, 0, 0, bassFlag);
+
+                if (this.soundChannel == 0)
+                    throw new Exceptions.StreamException(Bass.BASS_ErrorGetCode().ToString());
             }
             else
             {
@@ -504,10 +507,8 @@ namespace Calderel.SoundHandler
         /// </summary>
         public void Dispose()
         {
-            // Nothing is freed once the track has ended. Otherwise, the handles are freed in
-            // reverse order of creation, from the outer tempo channel back to the source.
-            if (this._sonidoFinalizado) return;
-
+            // The handles are freed in reverse order of creation, from the outer tempo channel
+            // back to the source, also once the track has ended.
             if (this.soundChannelWithTempo != 0)
             {
                 Bass.BASS_StreamFree(this.soundChannelWithTempo);
