@@ -134,14 +134,15 @@ namespace Calderel.Tests
         [Fact]
         public void ReproductorConFicheroIlegibleDaElErrorDeConfiguracion()
         {
+            const string roto = "<configuration><appSettings><add key=";
             Directory.CreateDirectory(Path.GetDirectoryName(Ficheros[1]));
-            File.WriteAllText(Ficheros[1], "<configuration><appSettings><add key=");
+            File.WriteAllText(Ficheros[1], roto);
             NuevoInicio(typeof(ConfigAudiobooksPlayer));
             Assert.Throws<ConfigurationErrorsException>(() => ConfigAudiobooksPlayer.LoadConfiguration());
 
             File.Delete(Ficheros[1]);
             ConfigAudiobooksPlayer.LoadConfiguration();
-            File.WriteAllText(Ficheros[1], "<configuration><appSettings><add key=");
+            File.WriteAllText(Ficheros[1], roto);
             Assert.Throws<ConfigurationErrorsException>(() => ConfigAudiobooksPlayer.SaveConfiguration());
         }
     }

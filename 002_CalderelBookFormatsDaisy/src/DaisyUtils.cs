@@ -587,20 +587,12 @@ namespace Calderel.BookFormats.Daisy
                 }
             }
 
-            if (CarpetasEnLaRaiz.Count == 0)
+            foreach (string carpeta in CarpetasEnLaRaiz)
             {
-                zf.Close();
-                return ZipNCCResults.NotFound;
-            }
-            else
-            {
-                foreach (string carpeta in CarpetasEnLaRaiz)
+                entryFound = zf.FindEntry(carpeta + "ncc.html", false);
+                if (entryFound > -1)
                 {
-                    entryFound = zf.FindEntry(carpeta + "ncc.html", false);
-                    if (entryFound > -1)
-                    {
-                        ArchivosEncontrados.Add(entryFound);
-                    }
+                    ArchivosEncontrados.Add(entryFound);
                 }
             }
 

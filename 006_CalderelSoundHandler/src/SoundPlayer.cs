@@ -168,9 +168,6 @@ namespace Calderel.SoundHandler
                 // pull data from this one.
                 bassFlag = BASSFlag.BASS_STREAM_PRESCAN | BASSFlag.BASS_STREAM_DECODE;
                 this.soundChannel = Bass.BASS_StreamCreateFile(this.FileSource, 0, 0, bassFlag);
-
-                if (this.soundChannel == 0)
-                    throw new Exceptions.StreamException(Bass.BASS_ErrorGetCode().ToString());
             }
             else
             {
@@ -187,10 +184,11 @@ namespace Calderel.SoundHandler
                     BASSFlag.BASS_STREAM_PRESCAN | BASSFlag.BASS_STREAM_DECODE,
                     customStream,
                     IntPtr.Zero);
-
-                if (this.soundChannel == 0)
-                    throw new Exceptions.StreamException(Bass.BASS_ErrorGetCode().ToString());
             }
+
+            // A file or stream that BASS cannot open gives no handle.
+            if (this.soundChannel == 0)
+                throw new Exceptions.StreamException(Bass.BASS_ErrorGetCode().ToString());
 
             // The 2.0f is the size, in seconds, of the decode blocks read when going backwards.
             this.soundChannelReversible = BassFx.BASS_FX_ReverseCreate(this.soundChannel, 2.0f, BASSFlag.BASS_STREAM_DECODE);

@@ -225,8 +225,8 @@ namespace BribeRa {
                 throw;
             }
 
-            // True only when the configuration could be opened and it has no file behind it.
-            InicioPorPrimeraVez = (configuracion != null) && !File.Exists(configuracion.FilePath);
+            // True only when the configuration has no file behind it (an open that fails has thrown).
+            InicioPorPrimeraVez = !File.Exists(configuracion.FilePath);
             // A missing or empty "recordarDonacion" means true. A value that is present but not a
             // valid bool leaves the current value unchanged.
             if (configuracion.AppSettings.Settings["recordarDonacion"] == null || string.IsNullOrEmpty(configuracion.AppSettings.Settings["recordarDonacion"].Value)) {
