@@ -990,6 +990,11 @@ namespace EbookReader {
                 Bookmark bm = new Bookmark();
                 bm.Capitulo = TvIndice.SelectedNode.Text;
                 bm.SourceIndex = GetSourceIndexActual();
+                // -1 means no element was at the caret: there is no position to mark.
+                if (bm.SourceIndex < 0) {
+                    SystemSounds.Beep.Play();
+                    return;
+                }
                 bm.Identificador = _libro.GetIdParaBookmark();
                 bm.Name = nombreMarcador;
                 BookmarkUtils.AddBookmark(bm);

@@ -12,10 +12,16 @@ namespace EbookReader
     public class HtmlToRTF
     {
         /// <summary>
-        /// Shared by every Convert call on the same instance. Two overlapping conversions can
-        /// overwrite each other's result.
+        /// Shared by every Convert call on the same instance. Conversions run one at a time under
+        /// _conversiones, so none reads another's result.
         /// </summary>
         string _resultadoRtf = null;
+
+        /// <summary>
+        /// Held by a conversion from its start until it has read its result, as each one also
+        /// passes through the system clipboard.
+        /// </summary>
+        static readonly object _conversiones = new object();
 
         /// <summary>
         /// Convierte el código HTML pasado como parámetro a código RTF.
@@ -41,13 +47,16 @@ namespace EbookReader
                         Application.Run();
                     });
                 thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
+                lock (_conversiones)
+                {
+                    thread.Start();
 
-                // Polls every 100 ms rather than joining, and holds a pool thread the whole time.
-                while (thread.ThreadState != ThreadState.Stopped)
-                    Thread.Sleep(100);
+                    // Polls every 100 ms rather than joining, and holds a pool thread the whole time.
+                    while (thread.ThreadState != ThreadState.Stopped)
+                        Thread.Sleep(100);
 
-                return _resultadoRtf;
+                    return _resultadoRtf;
+                }
             });
         }
 
