@@ -130,7 +130,13 @@ namespace BribeRa
                     stream = new GZipStream(webResponse.GetResponseStream(), CompressionMode.Decompress);
                     break;
                 case "DEFLATE":
-                    stream = new DeflateStream(webResponse.GetResponseStream(), CompressionMode.Decompress);
+                    // HTTP's deflate is zlib data: its two-byte header is skipped. Raw deflate data,
+                    // which some servers send instead, is read from its start.
+                    MemoryStream datos = new MemoryStream();
+                    webResponse.GetResponseStream().CopyTo(datos);
+                    byte[] cabecera = datos.GetBuffer();
+                    datos.Position = datos.Length > 1 && (cabecera[0] & 0x0F) == 8 && (cabecera[0] * 256 + cabecera[1]) % 31 == 0 ? 2 : 0;
+                    stream = new DeflateStream(datos, CompressionMode.Decompress);
                     break;
 
                 default:
