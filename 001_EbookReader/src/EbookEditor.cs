@@ -114,7 +114,7 @@ namespace EbookReader {
 				evt.returnValue = false;
                 evt.keyCode = 0;
             }
-			else if (evt.ctrlKey && evt.keyCode == 67) { //CONTROL-C
+			else if (evt.ctrlKey && evt.keyCode == (int)Keys.C) { //CONTROL-C
                 // Returns early so Ctrl+C copies normally; the letter rule below would otherwise
                 // cancel it, and the host is not told.
                 return;
@@ -131,11 +131,11 @@ namespace EbookReader {
 				}
 
 				bool cancelar = false;
-				// With Ctrl held, PageDown (34) and PageUp (33) are cancelled.
-				if (evt.ctrlKey && (evt.keyCode == 34 || evt.keyCode == 33)) //CONTROL-PÁGINAARRIBA o CONTROL-PÁGINAABAJO
+				// With Ctrl held, PageDown and PageUp are cancelled.
+				if (evt.ctrlKey && (evt.keyCode == (int)Keys.PageDown || evt.keyCode == (int)Keys.PageUp)) //CONTROL-PÁGINAARRIBA o CONTROL-PÁGINAABAJO
 					cancelar = true;
 
-                if (evt.ctrlKey && evt.keyCode >= 65 && evt.keyCode <= 90) //Letras con CONTROL
+                if (evt.ctrlKey && evt.keyCode >= (int)Keys.A && evt.keyCode <= (int)Keys.Z) //Letras con CONTROL
                     cancelar = true;
 
                 // Without Ctrl or Alt, only these navigation keys pass, with or without Shift, so

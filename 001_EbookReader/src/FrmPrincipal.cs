@@ -65,7 +65,7 @@ namespace EbookReader {
                 return;
             }
             //registramos el servicio wcf IFormOperacionesWcf
-            InfoEstatica.VentanaPrincipal = (IFormOperacionesWcf)this;
+            InfoEstatica.VentanaPrincipal = this;
             TvIndice.Focus();
             TvIndice.Nodes.Add(new TreeNode("Sin libro."));
             TvIndice.SelectedNode = TvIndice.Nodes[0];
@@ -350,7 +350,7 @@ namespace EbookReader {
         private async void TxtHtmlContenido_TextSelectionChanged(object sender, EventArgs e) {
             //cada vez que el evento se lanza, obtenemos el capítulo al que pertenece el nuevo cursor.
             IHTMLDocument2 doc = (IHTMLDocument2)TxtHtmlContenido.WebBrowserControl.Document.DomDocument;
-            IDisplayServices ids = (object)doc as IDisplayServices;
+            IDisplayServices ids = doc as IDisplayServices;
             IHTMLCaret caret = null;
             ids.GetCaret(out caret);
             tagPOINT point;
@@ -430,7 +430,7 @@ namespace EbookReader {
         private int GetSourceIndexActual() {
             IHTMLDocument2 doc = (IHTMLDocument2)TxtHtmlContenido.WebBrowserControl.Document.DomDocument;
 
-            IDisplayServices ids = (object)doc as IDisplayServices;
+            IDisplayServices ids = doc as IDisplayServices;
             IHTMLCaret caret = null;
             ids.GetCaret(out caret);
             tagPOINT point;
@@ -535,8 +535,8 @@ namespace EbookReader {
 
             //hacemos un caretMove hasta el nuevo lugar.
             IHTMLDocument2 mydom = (IHTMLDocument2)TxtHtmlContenido.WebBrowserControl.Document.DomDocument;
-            IDisplayServices ids = (object)mydom as IDisplayServices;
-            IMarkupServices imarks = (object)mydom as IMarkupServices;
+            IDisplayServices ids = mydom as IDisplayServices;
+            IMarkupServices imarks = mydom as IMarkupServices;
             //now, move the caret to the destination location
             IHTMLCaret caret = null;
             IDisplayPointer pointer = null;
@@ -579,7 +579,7 @@ namespace EbookReader {
             HtmlDocument doc = TxtHtmlContenido.WebBrowserControl.Document;
 
             IHTMLDocument2 mydom = (IHTMLDocument2)TxtHtmlContenido.WebBrowserControl.Document.DomDocument;
-            IDisplayServices ids = (object)mydom as IDisplayServices;
+            IDisplayServices ids = mydom as IDisplayServices;
             HTMLDocument domDoc = (HTMLDocument)TxtHtmlContenido.WebBrowserControl.Document.DomDocument;
             IHTMLElement bodyElement = domDoc.body;
             //now, move the caret to the destination location
@@ -619,7 +619,7 @@ namespace EbookReader {
                 this.TxtHtmlContenido.WebBrowserControl.Document.Window.ScrollTo(offsetTeorico, offsetTeoricoY);
                 //hacemos un caretMove hasta el nuevo lugar.
                 IHTMLDocument2 mydom = (IHTMLDocument2)TxtHtmlContenido.WebBrowserControl.Document.DomDocument;
-                IDisplayServices ids = (object)mydom as IDisplayServices;
+                IDisplayServices ids = mydom as IDisplayServices;
                 //now, move the caret to the destination location
                 IHTMLCaret caret = null;
                 IDisplayPointer pointer = null;
@@ -647,7 +647,7 @@ namespace EbookReader {
 
         }
 
-        #region funcionesRuthlessTrain
+        #region Abrir y cerrar libros
 
         public void CierraLibro(bool eliminaItemsIndice, bool guardaUltimaPosicionAlCerrar = true) {
             if (_libro == null) return;
@@ -658,7 +658,7 @@ namespace EbookReader {
                 if (b.SourceIndex >= 0) { //sólo vemos el caso en que el sourceIndex sea positivo (tiene asignado un capítulo)
                     b.Capitulo = TvIndice.SelectedNode.Text;
                     b.Identificador = _libro.GetIdParaBookmark();
-                    b.Name = "last_position_in_book";
+                    b.Name = BookmarkUtils.NOMBRE_ULTIMA_POSICION;
                     BookmarkUtils.AddBookmark(b);
                 }
             }

@@ -129,7 +129,6 @@ namespace EbookReader
             }
             else
             {
-                NetNamedPipeBinding netbinding = new NetNamedPipeBinding();
                 ServiceHost serviceHost = new ServiceHost(typeof(Operaciones), new Uri[] { new Uri("net.pipe://localhost/EbookReader") });
                 serviceHost.AddServiceEndpoint(typeof(IOperaciones), new NetNamedPipeBinding(), "WcfEbookReader");
                 serviceHost.Open();
