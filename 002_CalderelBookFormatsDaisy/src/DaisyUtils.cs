@@ -633,16 +633,14 @@ namespace Calderel.BookFormats.Daisy
                 {
                     ZipEntry entry = zf[entryFound];
 
-                    string sTmp;
                     byte[] data;
                     using (var s = zf.GetInputStream(entry))
                     {
                         data = new byte[entry.Size];
                         ReadWholeArray(s, data);
                     }
-                    sTmp = encTmp.GetString(data);
 
-                    return sTmp;
+                    return encTmp.GetString(data);
                 }
             }
         }
@@ -669,8 +667,7 @@ namespace Calderel.BookFormats.Daisy
                     ReadWholeArray(s, data);
                 }
 
-                MemoryStream msResult = new MemoryStream(data);
-                return msResult;
+                return new MemoryStream(data);
             }
         }
 
@@ -735,9 +732,9 @@ namespace Calderel.BookFormats.Daisy
             contenidoFichero = contenidoFichero.Replace("<HEAD>", "<head>").Replace("</HEAD>", "</head>").Replace("<BODY>", "<body>").Replace("</BODY>", "</body>");
             contenidoFichero = contenidoFichero.Replace(" & ", " &amp; ");
 
-            Regex regFixErrXML = new Regex(@"\<(?<blablabla>.+?)\s(?<atributo>.+?)\=\""(?<valor>[^\""]+?)\""(?<letra>[a-zA-Z0-9])",RegexOptions.IgnoreCase | RegexOptions.Multiline |RegexOptions.Compiled);
+            Regex regFixErrXML = new Regex(@"\<(?<etiqueta>.+?)\s(?<atributo>.+?)\=\""(?<valor>[^\""]+?)\""(?<letra>[a-zA-Z0-9])",RegexOptions.IgnoreCase | RegexOptions.Multiline |RegexOptions.Compiled);
             contenidoFichero = regFixErrXML.Replace(contenidoFichero, (Match m) => {
-                return @"<" + m.Groups["blablabla"].Value + " " + m.Groups["atributo"].Value + "=\"" + m.Groups["valor"].Value + "\" " + m.Groups["letra"].Value;
+                return @"<" + m.Groups["etiqueta"].Value + " " + m.Groups["atributo"].Value + "=\"" + m.Groups["valor"].Value + "\" " + m.Groups["letra"].Value;
             });
 
             XmlDocument xDoc = new XmlDocument();

@@ -12,7 +12,7 @@ namespace Calderel.BookFormats.Daisy
         private DateTime? _fechaCreacion;
         private string _formato;
         private string _idioma;
-        private string _creadoPor;
+        private string _publicadoPor;
         private double? _duracion;
         private string _narrador;
         private string _edicion;
@@ -55,8 +55,8 @@ namespace Calderel.BookFormats.Daisy
 
         public string PublicadoPor
         {
-            get { return _creadoPor; }
-            set { _creadoPor = value; }
+            get { return _publicadoPor; }
+            set { _publicadoPor = value; }
         }
 
         public double? Duracion
