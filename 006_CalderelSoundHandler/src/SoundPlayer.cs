@@ -50,7 +50,7 @@ namespace Calderel.SoundHandler
         /// <summary>
         /// Indica si se ha inicializado la librería de sonido antes.
         /// </summary>
-        static bool _spINitialized = false;
+        static bool _spInitialized = false;
         /// <summary>
         /// Kept in a field so the delegate handed to native code as the end sync is not collected
         /// by the garbage collector while the channel lives.
@@ -110,7 +110,7 @@ namespace Calderel.SoundHandler
             // The static flag makes registration and BASS_Init run once per process. A
             // BASS_ERROR_ALREADY result counts as success, because another part of the process may
             // have initialised the device already.
-            if (!_spINitialized)
+            if (!_spInitialized)
             {
                 BassNet.Registration("registration@example.com", "YOUR_REGISTRATION_KEY");
                 // Device -1 selects the default output device, at 44100 Hz.
@@ -119,7 +119,7 @@ namespace Calderel.SoundHandler
                     if (Bass.BASS_ErrorGetCode() != BASSError.BASS_ERROR_ALREADY)
                         throw new Exceptions.InitializationException(Bass.BASS_ErrorGetCode().ToString());
                 }
-                _spINitialized = true;
+                _spInitialized = true;
             }
 
             // Called only after the source properties are set, because GetChannels reads
@@ -136,7 +136,7 @@ namespace Calderel.SoundHandler
             this.SoundSource = SoundSources.File;
             this.FileSource = fileName;
 
-            if (!_spINitialized)
+            if (!_spInitialized)
             {
                 BassNet.Registration("registration@example.com", "YOUR_REGISTRATION_KEY");
                 if (!Bass.BASS_Init(-1, 44100, BASSInit.BASS_DEVICE_DEFAULT, IntPtr.Zero, Guid.Empty))
@@ -144,7 +144,7 @@ namespace Calderel.SoundHandler
                     if (Bass.BASS_ErrorGetCode() != BASSError.BASS_ERROR_ALREADY)
                         throw new Exceptions.InitializationException(Bass.BASS_ErrorGetCode().ToString());
                 }
-                _spINitialized = true;
+                _spInitialized = true;
             }
 
             GetChannels();
@@ -236,8 +236,7 @@ namespace Calderel.SoundHandler
             if (this.StreamSource == null)
                 return 0;
 
-            long length = this.StreamSource.Length;
-            return length;
+            return this.StreamSource.Length;
         }
 
         private int MyFileProcUserRead(IntPtr buffer, int length, IntPtr user)
@@ -270,7 +269,7 @@ namespace Calderel.SoundHandler
             try
             {
                 // Offsets from BASS are always absolute, measured from the start of the stream.
-                var toSeek = this.StreamSource.Seek(offset, SeekOrigin.Begin);
+                this.StreamSource.Seek(offset, SeekOrigin.Begin);
                 return true;
             }
             catch
@@ -417,7 +416,7 @@ namespace Calderel.SoundHandler
             set
             {
                 // For example, 50 becomes 0.5. The value is not clamped.
-                float vol = value / (float)100.0;
+                float vol = value / 100f;
                 Bass.BASS_ChannelSetAttribute(soundChannelWithTempo, BASSAttribute.BASS_ATTRIB_VOL, vol);
             }
         }
@@ -451,11 +450,9 @@ namespace Calderel.SoundHandler
             {
                 if (this.soundChannelWithTempo == 0) return 0.0;
 
-                double length = Bass.BASS_ChannelBytes2Seconds(
+                return Bass.BASS_ChannelBytes2Seconds(
                     this.soundChannelWithTempo,
                     Bass.BASS_ChannelGetLength(this.soundChannelWithTempo));
-
-                return length;
             }
         }
 
