@@ -40,10 +40,10 @@ namespace Calderel.Data.Calderel
         /// </summary>
         public static CalderelEntities Crear()
         {
-            string baseDirectory = (System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "calderel", "biblioteca.s3db"));
+            string rutaBaseDatos = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "calderel", "biblioteca.s3db");
             // The metadata paths must match the embedded Calderel model resource names.
-            string cs = "metadata=res://*/Calderel.CalderelEntities.csdl|res://*/Calderel.CalderelEntities.ssdl|res://*/Calderel.CalderelEntities.msl;provider=Devart.Data.SQLite;provider connection string=\"data source=" + baseDirectory + "\"";
-            return (new CalderelEntities(cs));
+            string cs = "metadata=res://*/Calderel.CalderelEntities.csdl|res://*/Calderel.CalderelEntities.ssdl|res://*/Calderel.CalderelEntities.msl;provider=Devart.Data.SQLite;provider connection string=\"data source=" + rutaBaseDatos + "\"";
+            return new CalderelEntities(cs);
         }
     }
 

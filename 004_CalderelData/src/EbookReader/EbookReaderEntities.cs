@@ -1,7 +1,3 @@
-using System;
-using System.Data.Entity;
-using System.Data.Entity.Infrastructure;
-
 namespace Calderel.Data.EbookReader
 {
     using System;
@@ -39,10 +35,10 @@ namespace Calderel.Data.EbookReader
         /// </summary>
         public static EbookReaderEntities Create()
         {
-            string baseDirectory = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EbookReader.s3db");
+            string rutaBaseDatos = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EbookReader.s3db");
             // The metadata resources must match the embedded model names or EF fails to load the
             // mapping.
-            return new EbookReaderEntities("metadata=res://*/EbookReader.EbookReaderEntities.csdl|res://*/EbookReader.EbookReaderEntities.ssdl|res://*/EbookReader.EbookReaderEntities.msl;provider=Devart.Data.SQLite;provider connection string=\"data source=" + baseDirectory + "\"");
+            return new EbookReaderEntities("metadata=res://*/EbookReader.EbookReaderEntities.csdl|res://*/EbookReader.EbookReaderEntities.ssdl|res://*/EbookReader.EbookReaderEntities.msl;provider=Devart.Data.SQLite;provider connection string=\"data source=" + rutaBaseDatos + "\"");
         }
     }
 
