@@ -341,7 +341,7 @@ namespace BribeRa {
                 configuracion.AppSettings.Settings.Add("recordarDonacion", RecordarDonacion.ToString());
             }
 
-            if (configuracion.AppSettings.Settings["ultimoDirectorioZip"] != null && configuracion.AppSettings.Settings["ultimoDirectorioZip"] != null) {
+            if (configuracion.AppSettings.Settings["ultimoDirectorioZip"] != null) {
                 configuracion.AppSettings.Settings["ultimoDirectorioZip"].Value = UltimoDirectorioZip;
             } else {
                 configuracion.AppSettings.Settings.Add("ultimoDirectorioZip", UltimoDirectorioZip);

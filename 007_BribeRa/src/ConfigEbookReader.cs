@@ -64,10 +64,10 @@ namespace BribeRa {
 
             // Deferred query: each Any() re-evaluates against the shrinking list, so the loop ends
             // once every entry with the same file and title is removed.
-            var iis = from iit in rc where iit.Archivo == it.Archivo && iit.Titulo == it.Titulo select iit;
+            var coincidentes = from iit in rc where iit.Archivo == it.Archivo && iit.Titulo == it.Titulo select iit;
 
-            while ( iis.Any() ) {
-                rc.Remove( iis.First() );
+            while ( coincidentes.Any() ) {
+                rc.Remove( coincidentes.First() );
             }
 
             rc.Insert( 0 , it );
@@ -102,7 +102,7 @@ namespace BribeRa {
                 // returning.
                 if( _inicializada ) return;
 
-                bool desicion;
+                bool decision;
 
                 // True when the table has no rows at all, before any default is written.
                 InicioPorPrimeraVez = !ctx.Configuracion.Any();
@@ -111,16 +111,16 @@ namespace BribeRa {
                 // Defaults apply only to missing keys; a stored value that does not parse leaves
                 // the property unchanged, while the two settings below with else branches fall
                 // back explicitly.
-                if( Boolean.TryParse( data , out desicion ) ) RecordarDonacion = desicion;
+                if( Boolean.TryParse( data , out decision ) ) RecordarDonacion = decision;
 
                 UltimoDirectorioLibro = GetValor( ctx , "ultimoDirectorioLibro" );
                 Idioma = GetValor( ctx , "idioma" );
 
                 data = GetValor( ctx , "buscarActualizaciones" , "true" );
-                if( !String.IsNullOrWhiteSpace( data ) && Boolean.TryParse( data , out desicion ) ) buscarActualizaciones = desicion;
+                if( !String.IsNullOrWhiteSpace( data ) && Boolean.TryParse( data , out decision ) ) buscarActualizaciones = decision;
 
                 data = GetValor( ctx , "buscarActualizacionesBeta" , "false" );
-                if( !String.IsNullOrWhiteSpace( data ) && Boolean.TryParse( data , out desicion ) ) buscarActualizacionesBeta = desicion;
+                if( !String.IsNullOrWhiteSpace( data ) && Boolean.TryParse( data , out decision ) ) buscarActualizacionesBeta = decision;
 
                 UltimaVersionAbierta = GetValor( ctx , "ultimaVersionAbierta" );
 
@@ -130,10 +130,10 @@ namespace BribeRa {
                 if( !String.IsNullOrWhiteSpace( data ) && Int32.TryParse( data , out pid ) ) PidProcesoAutoupdater = pid;
 
                 data = GetValor( ctx , "mantenerPosicionAlEntrar" , "true" );
-                if( !String.IsNullOrWhiteSpace( data ) && Boolean.TryParse( data , out desicion ) ) MantenerPosicionAlEntrar = desicion;
+                if( !String.IsNullOrWhiteSpace( data ) && Boolean.TryParse( data , out decision ) ) MantenerPosicionAlEntrar = decision;
 
                 data = GetValor( ctx , "abrirUltimoLibroAlEjecutar" , "false" );
-                if( !String.IsNullOrWhiteSpace( data ) && Boolean.TryParse( data , out desicion ) ) AbrirUltimoLibroAlEjecutar = desicion; else AbrirUltimoLibroAlEjecutar = false;
+                if( !String.IsNullOrWhiteSpace( data ) && Boolean.TryParse( data , out decision ) ) AbrirUltimoLibroAlEjecutar = decision; else AbrirUltimoLibroAlEjecutar = false;
 
                 ArchivosRecientes = GetValor( ctx , "archivosRecientes" );
 
@@ -141,7 +141,7 @@ namespace BribeRa {
                 Email = GetValor( ctx , "email" );
 
                 data = GetValor( ctx , "preguntarSiPredeterminar" , "true" );
-                if( Boolean.TryParse( data , out desicion ) ) PreguntarSiPredeterminar = desicion; else PreguntarSiPredeterminar = true;
+                if( Boolean.TryParse( data , out decision ) ) PreguntarSiPredeterminar = decision; else PreguntarSiPredeterminar = true;
 
                 _inicializada = true;
             }
@@ -248,21 +248,21 @@ namespace BribeRa {
             public static ItemRecienteCollection GetItems( String items ) {
                 ItemRecienteCollection rc = new ItemRecienteCollection( );
 
-                List<String> ker = new List<string>( );
+                List<String> archivos = new List<string>( );
 
                 if ( String.IsNullOrWhiteSpace( items ) ) return rc;
 
                 String [] itms = items.Split( new Char [] { ';' } , StringSplitOptions.RemoveEmptyEntries );
 
                 foreach ( String it in itms ) {
-                    ItemReciente _it = new ItemReciente( it );
+                    ItemReciente item = new ItemReciente( it );
 
                     // Only the first entry for a file is kept, so duplicates in stored text are
                     // dropped on every read even if their titles differ.
-                    if ( ker.Contains( _it.Archivo ) ) continue;
+                    if ( archivos.Contains( item.Archivo ) ) continue;
                     
-                    rc.Add( _it );
-                    ker.Add( _it.Archivo );
+                    rc.Add( item );
+                    archivos.Add( item.Archivo );
                 }
 
                 return rc;

@@ -93,10 +93,7 @@ namespace BribeRa
 
       foreach (Cookie c in cc)
       {
-        if (c.Expired)
-        {
-        }
-        else
+        if (!c.Expired)
           validCookies.Add(c);
       }
       return validCookies;
