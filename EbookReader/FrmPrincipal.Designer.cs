@@ -276,9 +276,9 @@ namespace EbookReader {
             MainMenuStrip = MnuPrincipal;
             Name = "FrmPrincipal";
             Text = "Ebook Reader";
-            Activated += Form1_Activated;
+            Activated += FrmPrincipal_Activated;
             Deactivate += FrmPrincipal_Deactivate;
-            Load += Form1_Load;
+            Load += FrmPrincipal_Load;
             Shown += FrmPrincipal_Shown;
             MnuPrincipal.ResumeLayout(false);
             MnuPrincipal.PerformLayout();

@@ -34,7 +34,7 @@ namespace EbookReader {
 
         }
 
-        private void Form1_Load(object sender, EventArgs e) {
+        private void FrmPrincipal_Load(object sender, EventArgs e) {
             //comprobamos que exista una base de datos con marcadores y recientes.
             string dbModeloPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "databaseEmpty.s3db");
             string dbPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "EbookReader.s3db");
@@ -292,7 +292,7 @@ namespace EbookReader {
 
             this.AbreLibro(ofd.FileName);
         }
-        private void Form1_Activated(object sender, EventArgs e) {
+        private void FrmPrincipal_Activated(object sender, EventArgs e) {
             if (this._libro != null && TxtHtmlContenido.ContainsFocus) TxtHtmlContenido.Focus();
             this._estoyActivado = true;
         }

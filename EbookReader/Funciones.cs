@@ -61,8 +61,8 @@ namespace EbookReader
                 // EbookLoadException that wraps another exception does not attach its Html.
                 if (ex is EbookLoadException)
                 {
-                    EbookLoadException emob = (EbookLoadException)ex;
-                    r.ContenidoExtra = emob.Html;
+                    EbookLoadException excepcionCarga = (EbookLoadException)ex;
+                    r.ContenidoExtra = excepcionCarga.Html;
                 }
                 // With awaitInFunction true, the blocking WCF call runs on a pool thread so the UI
                 // stays responsive. With false, the caller's thread blocks until the call returns.

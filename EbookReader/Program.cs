@@ -201,7 +201,7 @@ namespace EbookReader
                     }
                     MessageBox.Show("Gracias por reportar este error. Lo resolveremos lo antes posible.", "¡Gracias!", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }
-                catch (Exception exy)
+                catch (Exception exEnvio)
                 {
                     DialogResult envioManual = MessageBox.Show("¡Ups! Ha habido un error al enviar el error... Sí, suena redundante, pero es así ;)" + Environment.NewLine
                         + "Si no te da mucha pereza, te pediría que me enviases a \"soporte@lectorlibros.example\" el mensaje de error que teh a ocurrido. Si pulsas en sí, se copiará dicho mensaje al portapapeles, y podrás enviarlo manualmente." + Environment.NewLine
@@ -210,7 +210,7 @@ namespace EbookReader
                     {
                         // Copies the built description, which includes the user's comment, so it
                         // can be sent by hand.
-                        Clipboard.SetText("Error al enviar el error: " + exy.Message + Environment.NewLine + reporte.Descripcion);
+                        Clipboard.SetText("Error al enviar el error: " + exEnvio.Message + Environment.NewLine + reporte.Descripcion);
                         MessageBox.Show("El mensaje de error se ha copiado al portapapeles. Por favor, envíame un e-mail a \"soporte@lectorlibros.example\" con dicho mensaje. ¡Muchísimas gracias!", "¡Gracias!", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     }
                 }
